@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+using TELVOTROStatistics;
+
+namespace ChartLib.Elements.Histograms
+{
+    /// <summary>
+    /// Doane's rule, which widens the Sturges count by a skewness term. For n of 3 or more, sg1 is
+    /// the standard error of the skewness.
+    /// </summary>
+    public class DoanesBinStrategy : AHistogramBinStrategy
+    {
+        public override int getAppropriateBinNr(double[] allData)
+        {
+            double skew = new ExtendedNormalDistribution(allData.ToArray()).getSkewness();
+            double n = allData.Length;
+            double sg1 = getSG1(n);
+            return (int)Math.Round(3.322 * Math.Log(n, 2) + 1 + Math.Log(1 + Math.Abs(skew) / sg1, 2));
+        }
+
+        private double getSG1(double n)
+        {
+            return Math.Sqrt(6 * (n - 2) / ((n + 1) * (n + 3)));
+        }
+
+        protected override string getName()
+        {
+            return "Doane's Rule";
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace ProteomicsTools.TransferObjects.GOManager
+{
+    /// <summary>
+    /// Values are fixed at construction; the setters are private.
+    /// </summary>
+    public class Synonym
+    {
+        private string name;
+        private GOSynonymScope scope;
+        private string customType;
+
+        public string Name { get { return name; } private set { name = value; } }
+        public GOSynonymScope Scope { get { return scope; } private set { scope = value; } }
+        public string CustomType { get { return customType; } private set { customType = value; } }
+
+        public Synonym(string name, GOSynonymScope scope, string customType = null)
+        {
+            this.name = name;
+            this.scope = scope;
+            this.customType = customType;
+        }
+    }
+}

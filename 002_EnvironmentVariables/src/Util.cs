@@ -297,8 +297,15 @@ namespace EnvironmentVariables
             return cpDic;
         }
 
+        /// <summary>
+        /// The environment variable REG_SERVICE_ADDRESSES (addresses separated by ';'), when set,
+        /// replaces the built-in list.
+        /// </summary>
         public static string[] getAvailableRegServiceIPS()
         {
+            string configured = Environment.GetEnvironmentVariable("REG_SERVICE_ADDRESSES");
+            if (!String.IsNullOrEmpty(configured))
+                return configured.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             return new string[]{
                 @"http://updates.registration.example:80/RegistrationService/TELVOTRORegistrationService.svc?wsdl",
                 @"http://192.168.100.16:54942/RegistrationService/TELVOTRORegistrationService.svc?wsdl",

@@ -11,7 +11,6 @@ using CustomDataStructures;
 
 namespace PropertiesManagerNS
 {
-    public delegate void ValueChangedEventHandler(object sender, ValueChangedEventArgs e);
     /// <summary>
     /// Properties collection with multiple property collection containers
     /// </summary>

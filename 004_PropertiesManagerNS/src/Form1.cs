@@ -164,7 +164,7 @@ namespace PropertiesManagerNS
 
             protected override String doGetSchemasDir()
             {
-                return "";
+                return ".";
             }
         }
     }

@@ -4,7 +4,6 @@ using Telerik.WinControls.UI;
 using System.Windows.Forms;
 using Telerik.WinControls;
 using GuiTemplates;
-using ProteomicsGuiTemplate;
 using System.Drawing;
 
 namespace PropertiesManagerNS.PropertyItems

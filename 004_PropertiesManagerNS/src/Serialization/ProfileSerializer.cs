@@ -1,5 +1,4 @@
 using System;
-using ReaderInterface;
 using System.Security.Cryptography;
 using CryptoStream_NS;
 using System.IO;

@@ -25,6 +25,12 @@ namespace Telerik.WinControls
     /// </summary>
     public static class RadMessageBox
     {
+        /// <summary>
+        /// When a test sets it, it is called with text and caption instead of showing the box,
+        /// and its answer is returned.
+        /// </summary>
+        public static Func<string, string, DialogResult> Answer;
+
         public static DialogResult Show(string text)
         {
             return Show(null, text, "", MessageBoxButtons.OK, RadMessageIcon.None);
@@ -32,6 +38,8 @@ namespace Telerik.WinControls
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, RadMessageIcon icon)
         {
+            if (Answer != null)
+                return Answer(text, caption);
             MessageBoxIcon boxIcon = icon == RadMessageIcon.Info ? MessageBoxIcon.Information
                 : icon == RadMessageIcon.Question ? MessageBoxIcon.Question
                 : icon == RadMessageIcon.Exclamation ? MessageBoxIcon.Exclamation

@@ -49,12 +49,13 @@ namespace CryptoStream_NS
     public class CryptoReader : AReader
     {
         private readonly Aes aes;
+        private readonly FileStream file;
         private readonly StreamReader reader;
 
         public CryptoReader(byte[] key, byte[] iv, string path)
         {
             aes = Aes.Create();
-            FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+            file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
             CryptoStream crypto = new CryptoStream(file, aes.CreateDecryptor(key, iv), CryptoStreamMode.Read);
             reader = new StreamReader(crypto, Encoding.UTF8);
         }
@@ -69,9 +70,20 @@ namespace CryptoStream_NS
             return reader.ReadToEnd();
         }
 
+        /// <summary>
+        /// Closing before the end was read leaves the cipher's last block unchecked, which Mono
+        /// reports as bad padding; the file is closed all the same.
+        /// </summary>
         public override void Close()
         {
-            reader.Close();
+            try
+            {
+                reader.Close();
+            }
+            catch (CryptographicException)
+            {
+                file.Close();
+            }
             aes.Dispose();
         }
     }

@@ -29,14 +29,14 @@ namespace ChartLib.Elements {
         private double[] gradientBoundaries;
         private int maxXLabelLength = 8;
         private ToolStripMenuItem saveChartData = new ToolStripMenuItem("Save Chart Data");
-        private string originalYAxis = "";
+        private string originalYAxis => yAxisLabel ?? "";
     
         public BarChartPanel(double opacity=1.0, BarType barType=BarType.Cluster, Color[] gradientColors = null, double[] gradientBoundaries = null, bool allowRelative= true, string chartKeyName = null) : base(chartKeyName){
             BarSettings.Type = barType;
             usePercentage.Checked = BarSettings.Type == BarType.PercentStack;
+            this.opacity = opacity;
             setColorCoding(gradientColors,gradientBoundaries);
             setBarChartSettings();
-            this.opacity = opacity;
             AllowRelative = allowRelative;
             AutoTrimXLabel = true;
         }

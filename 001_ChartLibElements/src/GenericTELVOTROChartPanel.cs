@@ -793,7 +793,7 @@ namespace ChartLib.Elements
             TextObj textObj = new TextObj(text, x, y, coordType, alignH, alignV);
             textObj.FontSpec.Border.IsVisible = border;
             textObj.FontSpec.FontColor = c;
-            textObj.FontSpec.Size = 12f;
+            textObj.FontSpec.Size = fontSize;
             // graphPane.YAxis.Scale.Max is a tad low when autoscaling
             textObj.FontSpec.Border.InflateFactor = 1.2f;
             textObj.FontSpec.Fill.Color = Color.FromArgb(150, Color.White);

@@ -18,11 +18,11 @@ namespace EnvironmentVariables
         ENTERPRISE_TEST,
         ENTERPRISE,
         ULTIMATE,
+        LastestVersion,
         SPECTRONAUT,
         REBORN,
         m,
         TestedAndPassed,
-        ADMIN,
-        LastestVersion
+        ADMIN
     }
 }

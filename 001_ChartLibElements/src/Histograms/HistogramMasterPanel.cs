@@ -396,7 +396,7 @@ namespace ChartLib.Elements.Histograms
       // Only when every tagged member names the same class method can it be resolved once here and
       // invoked directly per entry; with several class methods each value is classified through
       // HistogramData.getClassName, which looks the method up by reflection for every call.
-      if (classes.Count == 1)
+      if (classes.Count == 1 && !classes.Contains(null))
       {
         string m = classes.ToArray()[0];
         // Lookup is against the first entry's runtime type; if entries of other types later lack

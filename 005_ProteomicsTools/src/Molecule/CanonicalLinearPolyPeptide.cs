@@ -456,11 +456,11 @@ namespace ProteomicsTools.Molecule
             {
                 try
                 {
-                    // N-terminal ion types count the first frgIndex residues, and c, z and y count
+                    // N-terminal ion types count the first frgIndex residues, and x, y and z count
                     // the last frgIndex. The i >= 0 check covers a frgIndex longer than the
                     // sequence.
                     int from = 0, to = Math.Min(strippedSequence.Length, frgIndex);
-                    if (frgType == IonTypes.c || frgType == IonTypes.z ||
+                    if (frgType == IonTypes.x || frgType == IonTypes.z ||
                         frgType == IonTypes.y)
                     {
                         from = strippedSequence.Length - frgIndex;
@@ -483,7 +483,7 @@ namespace ProteomicsTools.Molecule
             if (nr < strippedSequence.Length)
             {
                 char[] tmp = strippedSequence.ToCharArray();
-                if (type == IonTypes.c || type == IonTypes.z || type == IonTypes.y)
+                if (type == IonTypes.x || type == IonTypes.z || type == IonTypes.y)
                     System.Buffer.BlockCopy(tmp, 2 * (tmp.Length - nr), seq, 0, 2 * nr);
                 else
                     System.Buffer.BlockCopy(tmp, 0, seq, 0, 2 * nr);

@@ -371,7 +371,7 @@ namespace ProteomicsTools.Molecule
             {
                 remove(chemicalFormula.IsotopeCountDic[id]);
             }
-            this.NetChargeCount += chemicalFormula.NetChargeCount;
+            this.NetChargeCount -= chemicalFormula.NetChargeCount;
         }
 
         public void add(IsotopeCount ic)

@@ -53,7 +53,7 @@ namespace ProteomicsTools.Molecule
             newLossType["+O4+P"] = legacyLossTypeDictionary[CommonLossTypes.ReporterIonQuantInterference];
             this.legacyLossTypeDictionary[CommonLossTypes.TMT10] = new LossType(new ChemicalFormula("+H13+C8+N1+O5"), CommonLossTypes.TMT10);
             deltamassToChemForm[legacyLossTypeDictionary[CommonLossTypes.TMT10].DeltaMass] = legacyLossTypeDictionary[CommonLossTypes.TMT10].LossChemicalFormulaString;
-            newLossType["+H13+C8+N1+O5"] = legacyLossTypeDictionary[CommonLossTypes.TMT10];
+            newLossType["+C8+H13+N+O5"] = legacyLossTypeDictionary[CommonLossTypes.TMT10];
         }
         #endregion
 

@@ -89,6 +89,14 @@ namespace ProteomicsTools.TransferObjects.Parsing
             return null;
         }
 
+        /// <summary>
+        /// The parsable string as bytes, with the inference token, which ParseBytes reads back.
+        /// </summary>
+        public new byte[] ToByte()
+        {
+            return CachingFramework.BinaryConverter.toByte(getParsableString());
+        }
+
         public static FASTAParsingRule ParseBytes(byte[] buffer)
         {
             string decoded = CachingFramework.BinaryConverter.readString(buffer);

@@ -172,9 +172,8 @@ namespace ProteomicsTools.TransferObjects.Parsing
                 if (parsingTokens[i] is SplitToken)
                 {
                     string token = parsingTokens[i].Token;
-                    // This concatenates the token object itself, not its Token text, so the string
-                    // form depends on how ParsingToken renders as a string.
-                    string t = parsingTokens[currentToken] + token;
+                    // The current separator's text followed by the later one.
+                    string t = parsingTokens[currentToken].Token + token;
                     result = (subString.StartsWith(token) || subString.StartsWith(t)) && parsingTokens[i].Token.Length > parsingTokens[currentToken].Token.Length;
                 }
             }

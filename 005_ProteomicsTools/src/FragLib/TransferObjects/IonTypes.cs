@@ -1,0 +1,12 @@
+namespace FragLib.TransferObjects
+{
+    public enum IonTypes
+    {
+        a,
+        b,
+        c,
+        x,
+        y,
+        z
+    }
+}

@@ -1,0 +1,9 @@
+namespace OwnedListLib
+{
+    /// <summary>
+    /// Base of items that belong to an owning list.
+    /// </summary>
+    public abstract class AOwnedItem
+    {
+    }
+}

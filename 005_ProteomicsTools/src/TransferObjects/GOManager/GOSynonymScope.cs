@@ -1,0 +1,10 @@
+namespace ProteomicsTools.TransferObjects.GOManager
+{
+    public enum GOSynonymScope
+    {
+        EXACT,
+        BROAD,
+        NARROW,
+        RELATED
+    }
+}

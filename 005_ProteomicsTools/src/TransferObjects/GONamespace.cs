@@ -1,0 +1,10 @@
+namespace ProteomicsTools.TransferObjects
+{
+    public enum GONamespace : byte
+    {
+        Unknown,
+        Component,
+        Process,
+        Function
+    }
+}

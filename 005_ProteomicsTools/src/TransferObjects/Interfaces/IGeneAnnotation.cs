@@ -1,0 +1,9 @@
+namespace ProteomicsTools.TransferObjects.Interfaces
+{
+    public interface IGeneAnnotation
+    {
+        string Annotation { get; }
+        string OntologyID { get; }
+        GONamespace Namespace { get; }
+    }
+}

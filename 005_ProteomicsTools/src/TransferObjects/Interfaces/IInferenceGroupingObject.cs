@@ -1,0 +1,7 @@
+namespace ProteomicsTools.TransferObjects.Interfaces
+{
+    public interface IInferenceGroupingObject
+    {
+        string InferenceId { get; set; }
+    }
+}

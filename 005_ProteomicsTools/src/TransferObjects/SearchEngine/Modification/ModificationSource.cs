@@ -1,0 +1,10 @@
+namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
+{
+    public enum ModificationSource
+    {
+        Unknown,
+        UniMod,
+        PSIMod,
+        Custom
+    }
+}

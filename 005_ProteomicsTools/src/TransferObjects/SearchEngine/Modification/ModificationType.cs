@@ -1,0 +1,10 @@
+namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
+{
+    public enum ModificationType
+    {
+        Unknown,
+        Fixed,
+        Variable,
+        Label
+    }
+}

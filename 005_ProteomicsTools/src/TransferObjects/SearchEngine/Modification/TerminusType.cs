@@ -1,0 +1,9 @@
+namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
+{
+    public enum TerminusType
+    {
+        None,
+        NTerminus,
+        CTerminus
+    }
+}

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using ChartLib.Coloring;
 using ChartLib.Elements;
@@ -48,17 +47,6 @@ namespace Tests
             Directory.CreateDirectory(dir);
         }
 
-        private static T field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
         [Fact]
         public void BarChartColourCodesWithOpacityKeepsTheTitleWhenRelativeAndExportsItsTable()
         {
@@ -68,7 +56,7 @@ namespace Tests
             bars.addData(new DataSet(new[] { "a", "b" }, new[] { 7.0, 1.0 }, "run 2"));
             var bar = (BarItem)bars.GraphPane.CurveList[0];
             Assert.Equal(2, bars.GraphPane.CurveList.Count);
-            Assert.All(field<Color[]>(bars, "gradientColors"), c => Assert.Equal(127, c.A));
+            Assert.All(PropertiesManagerTests.field<Color[]>(bars, "gradientColors"), c => Assert.Equal(127, c.A));
             Assert.Equal(0f, bar[0].ColorValue);
             Assert.Equal(1f, bar[1].ColorValue);
 
@@ -96,7 +84,7 @@ namespace Tests
 
             int changed = 0;
             volcano.FilterChanged += (s, e) => changed++;
-            var selection = field<SelectionPanel>(volcano, "selectionPanel");
+            var selection = PropertiesManagerTests.field<SelectionPanel>(volcano, "selectionPanel");
             selection.setBoundries(0, 0, 600, 400);
             selection.setSelection(new Rectangle(volcano.getX(-1), 0, volcano.getX(1) - volcano.getX(-1), 0), true, AdjustmentMode.X_Axis);
             selection.release(new Point(volcano.getX(2.5), 100));
@@ -111,13 +99,13 @@ namespace Tests
         {
             var plain = new HistogramMasterPanel(Enumerable.Range(0, 40).Select(i => (object)new Peptide(i % 7, 7 + i % 5)), SoftwareVersionType.SPECTRONAUT);
             plain.loadData();
-            var histograms = field<List<HistogramPanel>>(plain, "histograms");
+            var histograms = PropertiesManagerTests.field<List<HistogramPanel>>(plain, "histograms");
             Assert.Equal(new[] { "Score", "Length" }, histograms.Select(h => h.getTitle()));
             Assert.Equal(1, histograms[0].GraphPane.CurveList.Count);
 
             var classed = new HistogramMasterPanel(Enumerable.Range(0, 40).Select(i => (object)new ClassedPeptide(i, i % 4 == 0)), SoftwareVersionType.SPECTRONAUT);
             classed.loadData();
-            var series = field<List<HistogramPanel>>(classed, "histograms").Single().GraphPane.CurveList;
+            var series = PropertiesManagerTests.field<List<HistogramPanel>>(classed, "histograms").Single().GraphPane.CurveList;
             Assert.Equal(new[] { "Decoy", "Target" }, series.Select(c => c.Label.Text));
             Assert.Equal(1, Enumerable.Range(0, series[0].NPts).Sum(i => series[0].Points[i].Y), 6);
 

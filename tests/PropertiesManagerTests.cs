@@ -85,7 +85,7 @@ namespace Tests
             }
         }
 
-        private static T field<T>(object o, string name)
+        internal static T field<T>(object o, string name)
         {
             for (Type t = o.GetType(); t != null; t = t.BaseType)
             {

@@ -48,8 +48,6 @@ namespace ChartLib.Elements
             Invalidate();
         }
 
-        public Rectangle Selection { get { return selection; } }
-
         protected override void OnVisibleChanged(EventArgs e)
         {
             base.OnVisibleChanged(e);

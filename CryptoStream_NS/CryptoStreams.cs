@@ -72,7 +72,8 @@ namespace CryptoStream_NS
 
         /// <summary>
         /// Closing before the end was read leaves the cipher's last block unchecked, which Mono
-        /// reports as bad padding; the file is closed all the same.
+        /// reports as bad padding, and a file that is no whole number of blocks makes it throw
+        /// ArgumentException; whatever the reader throws, the file is closed all the same.
         /// </summary>
         public override void Close()
         {
@@ -80,7 +81,7 @@ namespace CryptoStream_NS
             {
                 reader.Close();
             }
-            catch (CryptographicException)
+            catch (System.Exception)
             {
                 file.Close();
             }

@@ -34,6 +34,7 @@ namespace GuiTemplates
         public LinkLabelTemplate(string text) : this()
         {
             Text = text;
+            Size = PreferredSize;
         }
     }
 

@@ -50,8 +50,10 @@ namespace Tests
         }
 
         [Fact]
-        public void CheckLicenseSaysMissingFileThenWrongForAForeignFile()
+        public void CheckLicenseSaysMissingFileForNoneOrADamagedOneThenWrongForAForeignFile()
         {
+            Assert.Equal(LicenseResult.MISSING_FILE, license.checkLicense());
+            File.WriteAllText(Path.Combine(dir, "license.lic"), "damaged");
             Assert.Equal(LicenseResult.MISSING_FILE, license.checkLicense());
             LicenseClass.createRegistrationFile("KEY1", "OtherSoftware", Path.Combine(dir, "license.lic"));
             Assert.Equal(LicenseResult.WRONG, license.checkLicense());

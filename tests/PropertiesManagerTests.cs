@@ -130,6 +130,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Form1ShowsTheTextTxtProfileBesideOtherSchemas()
+        {
+            var other = new Form1.DefaultProfile();
+            other.saveAs(Path.Combine(dir, "Alpha.prop"));
+            other.saveAs(Path.Combine(dir, "Beta.prop"));
+            var mine = new Form1.DefaultProfile();
+            field<IntProperty>(mine, "p1").set(7);
+            ProfileSerializer.serializeProfile(mine, "text.txt");
+            using (var form = new Form1())
+            {
+                form.Show();
+                Application.DoEvents();
+                var schemaPanel = all(form).OfType<PropertiesSchemaPanel>().Single();
+                var shown = field<AbstractPropertiesProfile>(schemaPanel, "profile");
+                Assert.Equal(7, field<IntProperty>(shown, "p1").get());
+                Assert.DoesNotContain(field<RadTreeView>(schemaPanel, "fileList").Nodes, n => field<AbstractPropertiesProfile>(n, "profile") == shown);
+            }
+        }
+
+        [Fact]
         public void SelectingAGroupShowsItsRowsWithTheChoiceSubRows()
         {
             using (var form = new Form1())
@@ -401,17 +421,19 @@ namespace Tests
             p.title.set("t");
             p.deep.set(true);
             p.tags.set("b$");
-            p.rule.set("[Name]");
+            p.rule.set(">$[ID]$|$[Name]$;$");
             p.speed.set(Speed.Fast);
             p.color.set("blue");
             p.fruits.set(new object[] { "pear" });
             p.folder.set(dir);
             var back = (KitchenSinkProfile)ProfileSerializer.deserializeProfileFromString(ProfileSerializer.serialize(p));
-            Assert.Equal(new object[] { 9, 0.75, "t", true, "b$", "[Name]", Speed.Fast, "blue", "pear", dir, "deep" },
+            Assert.Equal(new object[] { 9, 0.75, "t", true, "b$", ">$[ID]$|$[Name]$;$", Speed.Fast, "blue", "pear", dir, "deep" },
                 new object[] { back.count.get(), back.ratio.get(), back.title.get(), back.deep.get(), back.tags.get(), back.rule.get(),
                     back.speed.get(), back.color.get(), back.fruits.Selected.Single(), back.folder.get(), ((Level)back.level.get()).note.get() });
             Assert.Null(ProfileSerializer.deserialize("{broken"));
             Assert.Null(ProfileSerializer.deserializeProfile(Path.Combine(dir, "none.prop")));
+            File.WriteAllText("text.txt", "damage");
+            Assert.Null(ProfileSerializer.deserializeProfile("text.txt"));
         }
 
         [Fact]

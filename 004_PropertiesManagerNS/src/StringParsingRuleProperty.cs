@@ -100,8 +100,9 @@ namespace PropertiesManagerNS
         }
 
         /// <summary>
-        /// Adopts the new item's choice set; the current value survives only if the new set
-        /// contains it, otherwise the new default is taken.
+        /// Adopts the new item's choice set; the current rule survives if the editor would take
+        /// it (any rule with custom tokens allowed, else one whose keywords all are among the new
+        /// choices), otherwise the new default is taken.
         /// </summary>
         protected override void doUpdate(IProperty newProp)
         {
@@ -114,7 +115,7 @@ namespace PropertiesManagerNS
                 
                 // Checked before the set is changed so the value is tested against the incoming
                 // choices.
-                if (!newChoices.Contains(value))
+                if (!strProp.AllowCustomToken && !getAllKeywords(value, DELIMITER).IsSubsetOf(newChoices))
                 {
                     value = strProp.value;
                 }

@@ -1,6 +1,7 @@
 // Stand-in for Telerik.WinControls.UI.RadTreeView and RadTreeNode: a WinForms TreeView whose
 // nodes are RadTreeNodes. Setting SelectedNode raises SelectedNodeChanging (cancellable) and
-// SelectedNodeChanged, as a click does.
+// SelectedNodeChanged, as a click does. Each really new selection raises them once: Mono's
+// replay, when the handle is made, of a selection set before raises nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -121,6 +122,7 @@ namespace Telerik.WinControls.UI
     {
         private readonly RadTreeViewElement element = new RadTreeViewElement();
         private bool selecting;
+        private RadTreeNode reported;
 
         public RadTreeView()
         {
@@ -156,6 +158,7 @@ namespace Telerik.WinControls.UI
                 {
                     selecting = false;
                 }
+                reported = value;
                 if (SelectedNodeChanged != null)
                     SelectedNodeChanged(this, new RadTreeViewEventArgs(value));
             }
@@ -164,7 +167,7 @@ namespace Telerik.WinControls.UI
         protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
         {
             base.OnBeforeSelect(e);
-            if (selecting || e.Cancel)
+            if (selecting || e.Cancel || e.Node == reported)
                 return;
             RadTreeNode node = e.Node as RadTreeNode;
             RadTreeViewCancelEventArgs changing = new RadTreeViewCancelEventArgs(node);
@@ -178,8 +181,11 @@ namespace Telerik.WinControls.UI
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            if (!selecting && SelectedNodeChanged != null)
-                SelectedNodeChanged(this, new RadTreeViewEventArgs(e.Node as RadTreeNode));
+            if (selecting || e.Node == reported)
+                return;
+            reported = e.Node as RadTreeNode;
+            if (SelectedNodeChanged != null)
+                SelectedNodeChanged(this, new RadTreeViewEventArgs(reported));
         }
     }
 }

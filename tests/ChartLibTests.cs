@@ -95,6 +95,40 @@ namespace Tests
         }
 
         [Fact]
+        public void VolcanoShownInAFormSpansItsDataAfterSetDataAlone()
+        {
+            var volcano = new VolcanoPlotPanel(1.0, 0.05) { Dock = DockStyle.Fill };
+            volcano.setData(new[] { 2.0, -3.0, 0.5 }, new[] { 0.001, 0.01, 0.2 }, new[] { "P1", "P2", "P3" });
+            using (var form = new Form { Size = new Size(600, 400) })
+            {
+                form.Controls.Add(volcano);
+                form.Show();
+                Application.DoEvents();
+                Assert.InRange(volcano.GraphPane.XAxis.Scale.Min, double.MinValue, -3);
+                Assert.InRange(volcano.GraphPane.XAxis.Scale.Max, 2, double.MaxValue);
+                Assert.InRange(volcano.GraphPane.YAxis.Scale.Max, 3, double.MaxValue);
+            }
+        }
+
+        [Fact]
+        public void HistogramGridsSaveAsPdfLinkIsNotCovered()
+        {
+            var grid = new HistogramMasterPanel(Enumerable.Range(0, 40).Select(i => (object)new Peptide(i % 7, 7 + i % 5)), SoftwareVersionType.SPECTRONAUT, true);
+            using (var form = new Form { Size = new Size(800, 600) })
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.loadData();
+                Application.DoEvents();
+                var savePanel = PropertiesManagerTests.field<Telerik.WinControls.UI.RadPanel>(grid, "savePanel");
+                var link = savePanel.Controls.OfType<LinkLabel>().Single();
+                Assert.Equal("Save as PDF...", link.Text);
+                Assert.True(link.Visible && link.Height > 0);
+                Assert.Same(savePanel, grid.GetChildAtPoint(new Point(10, grid.Height - savePanel.Height / 2)));
+            }
+        }
+
+        [Fact]
         public void HistogramGridComesFromTaggedObjectsWithAndWithoutAClassMethod()
         {
             var plain = new HistogramMasterPanel(Enumerable.Range(0, 40).Select(i => (object)new Peptide(i % 7, 7 + i % 5)), SoftwareVersionType.SPECTRONAUT);

@@ -251,6 +251,10 @@ namespace ChartLib.Elements
             // The menu item lives as long as the panel while controls come and go, so without the
             // removal above each rebuild would add one more save dialog per click.
             saveAsVectorGraphicItem.Click += SaveAsVectorGraphicItem_Click;
+            HandleCreated -= GenericTELVOTROChartPanel_HandleCreated;
+            HandleCreated += GenericTELVOTROChartPanel_HandleCreated;
+            Validated -= GenericTELVOTROChartPanel_Validated;
+            Validated += GenericTELVOTROChartPanel_Validated;
 
             graphControl.Dock = DockStyle.Fill;
 

@@ -49,7 +49,6 @@ namespace ChartLibExample
             double[] ratios = Enumerable.Range(0, 300).Select(i => gauss() * 1.2).ToArray();
             double[] pValues = ratios.Select(r => Math.Exp(-Math.Abs(r) * 4) * random.NextDouble()).ToArray();
             volcano.setData(ratios, pValues, Enumerable.Range(0, 300).Select(i => "P" + i).ToArray());
-            volcano.resetAxis();
 
             var measurements = Enumerable.Range(0, 500).Select(i => (object)new Measurement
             {

@@ -64,7 +64,8 @@ namespace ProteomicsToolsExample
             string saved = Path.Combine(Path.GetTempPath(), "example.goannotation");
             annotations.saveAs(saved);
             var loaded = new ManagedGeneAnnotationFile(saved, false);
-            Console.WriteLine("J10 " + Path.GetFileName(gaf) + ": P02768 GO IDs " + string.Join(" ", loaded.getAllGOIDs("P02768").OrderBy(x => x)) + " (saved and loaded from " + saved + ")");
+            string protein = annotations.Entries.Keys.FirstOrDefault() ?? "";
+            Console.WriteLine("J10 " + Path.GetFileName(gaf) + ": " + protein + " GO IDs " + string.Join(" ", loaded.getAllGOIDs(protein).OrderBy(x => x)) + " (saved and loaded from " + saved + ")");
 
             var phospho = new ModificationObject("Phospho (STY)", "+H+O3+P", "", ModificationPositionType.anywhere, ModificationType.Variable);
             phospho.addSite("S", new List<ModificationNeutralLossType> { new ModificationNeutralLossType("H3PO4", "+H3+O4+P", "") });

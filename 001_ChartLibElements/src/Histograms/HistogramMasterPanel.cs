@@ -503,7 +503,7 @@ namespace ChartLib.Elements.Histograms
       tablePanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
       tablePanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
       tablePanel.Location = new Point(0, 0);
-      tablePanel.Size = new Size(Width, Height);
+      tablePanel.Size = new Size(Width, Height - savePanel.Height);
       tablePanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
       tablePanel.Padding = new Padding(4);
       tablePanel.AutoScroll = true; 

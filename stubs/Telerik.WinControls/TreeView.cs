@@ -121,7 +121,6 @@ namespace Telerik.WinControls.UI
     public class RadTreeView : TreeView
     {
         private readonly RadTreeViewElement element = new RadTreeViewElement();
-        private bool selecting;
         private RadTreeNode reported;
 
         public RadTreeView()
@@ -149,16 +148,9 @@ namespace Telerik.WinControls.UI
                     SelectedNodeChanging(this, changing);
                 if (changing.Cancel)
                     return;
-                selecting = true;
-                try
-                {
-                    base.SelectedNode = value;
-                }
-                finally
-                {
-                    selecting = false;
-                }
+                // Set first, so the native select events of this assignment are not raised again.
                 reported = value;
+                base.SelectedNode = value;
                 if (SelectedNodeChanged != null)
                     SelectedNodeChanged(this, new RadTreeViewEventArgs(value));
             }
@@ -167,7 +159,7 @@ namespace Telerik.WinControls.UI
         protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
         {
             base.OnBeforeSelect(e);
-            if (selecting || e.Cancel || e.Node == reported)
+            if (e.Cancel || e.Node == reported)
                 return;
             RadTreeNode node = e.Node as RadTreeNode;
             RadTreeViewCancelEventArgs changing = new RadTreeViewCancelEventArgs(node);
@@ -181,7 +173,7 @@ namespace Telerik.WinControls.UI
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            if (selecting || e.Node == reported)
+            if (e.Node == reported)
                 return;
             reported = e.Node as RadTreeNode;
             if (SelectedNodeChanged != null)

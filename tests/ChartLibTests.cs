@@ -68,6 +68,11 @@ namespace Tests
             string table = Path.Combine(dir, "bars.xls");
             bars.exportChartData(table);
             Assert.Equal(new[] { "XLabel\trun 1\trun 2", "a\t5\t7", "b\t20\t1" }, File.ReadAllLines(table));
+
+            var labelled = new BarChartPanel { showBarLabels = true };
+            labelled.addData(new DataSet(new[] { "a", "b" }, new[] { 5.0, 20.0 }, "run 1", true, null, new[] { "5", "20" }));
+            labelled.addData(new DataSet(new[] { "a", "b" }, new[] { 7.0, 1.0 }, "run 2", true, null, new[] { "7", "1" }));
+            Assert.Equal(new[] { "5", "20", "7", "1" }, labelled.GraphPane.GraphObjList.OfType<TextObj>().Select(t => t.Text));
         }
 
         [Fact]
@@ -154,11 +159,14 @@ namespace Tests
         public void BinStrategiesCountBins()
         {
             double[] data = Enumerable.Range(1, 100).Select(i => (double)i).ToArray();
-            Assert.Equal(24, new SturgesBinStrategy().getAppropriateBinNr(data));
+            Assert.Equal(8, new SturgesBinStrategy().getAppropriateBinNr(data));
             Assert.Equal(12, new FixedBinStrategy(12).getAppropriateBinNr(data));
             Assert.Equal(5, new FreedmanDiaconisBinStrategy().getAppropriateBinNr(data));
             Assert.Equal(10, new OMBQuantileHistogramBinStrategy().getAppropriateBinNr(data));
-            Assert.Equal(23, new DoanesBinStrategy().getAppropriateBinNr(data));
+            Assert.Equal(8, new DoanesBinStrategy().getAppropriateBinNr(data));
+            double[] mostlyEqual = { 1, 5, 5, 5, 5, 5, 5, 9 };
+            Assert.Equal(4, new FreedmanDiaconisBinStrategy().getAppropriateBinNr(mostlyEqual));
+            Assert.Equal(4, new OMBQuantileHistogramBinStrategy().getAppropriateBinNr(mostlyEqual));
             Assert.Equal(25.75, Stats.quantile(data.ToList(), 0.25), 6);
         }
 
@@ -174,6 +182,8 @@ namespace Tests
             plot.selectDataPoint(4, 9);
             Assert.Equal(3, plot.GraphPane.CurveList.Count);
             Assert.Equal(4, plot.GraphPane.CurveList[0].Points[0].X);
+            plot.setRegression(new Line(), 3, 3);
+            Assert.Equal(1, plot.GraphPane.CurveList[1].NPts);
         }
 
         [Fact]

@@ -36,8 +36,8 @@ namespace ChartLib.Elements {
             usePercentage.Checked = BarSettings.Type == BarType.PercentStack;
             this.opacity = opacity;
             setColorCoding(gradientColors,gradientBoundaries);
-            setBarChartSettings();
             AllowRelative = allowRelative;
+            setBarChartSettings();
             AutoTrimXLabel = true;
         }
 
@@ -113,6 +113,7 @@ namespace ChartLib.Elements {
                 return;
             }
            graphPane.CurveList.Clear();
+            graphPane.GraphObjList.RemoveAll(o => o.Tag is BarItem);
             int colorIndex = 0;
             
             Color[] possibleColors = colorGenerator.getColors(chartData.Count);
@@ -148,6 +149,7 @@ namespace ChartLib.Elements {
                         double labelOffset = getGraphPane().YAxis.Scale.MinorStep / 3;
                         var label = new TextObj(pointLabels[i], bar.Points[i].X, bar.Points[i].Y + labelOffset);
                         label.FontSpec.Border.IsVisible = false;
+                        label.Tag = bar;
                         getGraphPane().GraphObjList.Add(label);
                     }
                 }
@@ -232,31 +234,30 @@ namespace ChartLib.Elements {
         }
         public void exportChartData(string dest) {
             if (chartData != null) {
-                var writer = new StreamWriter(dest);
-                
-                int maxXEntry =0;
-                string header="XLabel";
-                foreach(var set in chartData) {
-                    maxXEntry = Math.Max(set.barPlotXValues.Length,maxXEntry);
-                    header += "\t"+set.label;
-                }
-                writer.WriteLine(header);
-               for(int i=0; i< maxXEntry; i++) {
-                    string lineValue = null;
-                    string yValue = "";
-                    foreach (var set in chartData) {
-                        string thisYValue = "";
-                        if(i< set.barPlotXValues.Length) {
-                            if(lineValue == null) {
-                                lineValue = set.barPlotXValues[i];
-                            }
-                            thisYValue = set.barPlotYValues[i]+"";
-                        }
-                        yValue += "\t" + thisYValue;
+                using (var writer = new StreamWriter(dest)) {
+                    int maxXEntry =0;
+                    string header="XLabel";
+                    foreach(var set in chartData) {
+                        maxXEntry = Math.Max(set.barPlotXValues.Length,maxXEntry);
+                        header += "\t"+set.label;
                     }
-                    writer.WriteLine(lineValue + yValue);
+                    writer.WriteLine(header);
+                   for(int i=0; i< maxXEntry; i++) {
+                        string lineValue = null;
+                        string yValue = "";
+                        foreach (var set in chartData) {
+                            string thisYValue = "";
+                            if(i< set.barPlotXValues.Length) {
+                                if(lineValue == null) {
+                                    lineValue = set.barPlotXValues[i];
+                                }
+                                thisYValue = set.barPlotYValues[i]+"";
+                            }
+                            yValue += "\t" + thisYValue;
+                        }
+                        writer.WriteLine(lineValue + yValue);
+                    }
                 }
-                writer.Close();
             }
            
             

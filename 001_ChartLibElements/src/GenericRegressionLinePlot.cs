@@ -29,6 +29,7 @@ namespace ChartLib.Elements {
                 double y =reg.predict(i);
                 yValues.Add(y);
                 yMax = Math.Max(y, yMax);
+                if (step.Value <= 0) break; // equal start and end (or no positive step): the single point xStart
             }
 
            if(showRegressionData && reg.getXValues() != null && reg.getYValues() != null) {

@@ -175,7 +175,9 @@ namespace ChartLib.Elements
                     _graphControl = new ZedGraphControl();
                     _graphControl.GraphPane = graphPane;
                     _graphControl.Dock = DockStyle.Fill;
+                    bool legendVisible = graphPane.Legend.IsVisible;
                     init();
+                    graphPane.Legend.IsVisible = legendVisible; // init shows the legend; a rebuild keeps its state
                 }
             }
             catch (Exception) { } // UI Thread changes without proper InvokeRequired
@@ -409,18 +411,25 @@ namespace ChartLib.Elements
         /// </summary>
         public static void saveAsVectorGraphic(ZedGraphControl graphControl, string destination)
         {
-            using (Graphics g = Graphics.FromImage(new Bitmap(graphControl.Width, graphControl.Height)))
+            using (Bitmap bitmap = new Bitmap(graphControl.Width, graphControl.Height))
+            using (Graphics g = Graphics.FromImage(bitmap))
             {
-                // The file at destination is created or overwritten here.
-                Metafile emf = new Metafile(destination, g.GetHdc());
-                using (Graphics gFile = Graphics.FromImage(emf))
+                IntPtr hdc = g.GetHdc();
+                try
                 {
-                    gFile.SmoothingMode = SmoothingMode.HighQuality; 
-                    gFile.TextRenderingHint = TextRenderingHint.AntiAlias;
-                    graphControl.GraphPane.Draw(gFile);
+                    // The file at destination is created or overwritten here.
+                    using (Metafile emf = new Metafile(destination, hdc))
+                    using (Graphics gFile = Graphics.FromImage(emf))
+                    {
+                        gFile.SmoothingMode = SmoothingMode.HighQuality; 
+                        gFile.TextRenderingHint = TextRenderingHint.AntiAlias;
+                        graphControl.GraphPane.Draw(gFile);
+                    }
                 }
-                emf.Dispose();
-                g.ReleaseHdc();
+                finally
+                {
+                    g.ReleaseHdc(hdc);
+                }
             }
         }
 
@@ -567,7 +576,10 @@ namespace ChartLib.Elements
 
         public void setFontSize(int size)
         {
+            Font replaced = graphControl.Font;
             graphControl.Font = getFont(size);
+            // Only the fonts made here are owned; a control given an equal font keeps its old one.
+            if (replaced != ChartDefaultFont && replaced != graphControl.Font) replaced.Dispose();
 
             graphPane.IsFontsScaled = false;
 

@@ -93,7 +93,7 @@ namespace ChartLib.Elements
         private void AnnotateCandidates_Click(object sender, EventArgs e)
         {
             annotateCandidates.Checked = !annotateCandidates.Checked;
-            setData(log2Ratios, pValues, labels);
+            if (log2Ratios != null) setData(log2Ratios, pValues, labels);
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace ChartLib.Elements
             saveThresholds();
 
             FilterChanged.Call(this);
-            setData(log2Ratios, pValues, labels);
+            if (log2Ratios != null) setData(log2Ratios, pValues, labels);
         }
 
         public double FoldChangeFilter
@@ -328,7 +328,7 @@ namespace ChartLib.Elements
             pValueThreshold = PVALUE_FACTORYSETTING;
 
             saveThresholds();
-            setData(log2Ratios, pValues, labels);
+            if (log2Ratios != null) setData(log2Ratios, pValues, labels);
         }
 
         private void saveThresholds()

@@ -15,7 +15,7 @@ namespace ChartLib.Elements.Histograms
             double skew = new ExtendedNormalDistribution(allData.ToArray()).getSkewness();
             double n = allData.Length;
             double sg1 = getSG1(n);
-            return (int)Math.Round(3.322 * Math.Log(n, 2) + 1 + Math.Log(1 + Math.Abs(skew) / sg1, 2));
+            return (int)Math.Round(Math.Log(n, 2) + 1 + Math.Log(1 + Math.Abs(skew) / sg1, 2));
         }
 
         private double getSG1(double n)

@@ -24,7 +24,8 @@ namespace ChartLib.Elements.Histograms
 
             double h = 2 * iqRange * Math.Pow(data.Count, -(1.0 / 3.0));
 
-            // A zero IQR makes h zero, so range/h is infinite or NaN before the int cast.
+            // A zero IQR gives no bin width, so Sturges' rule counts the bins instead.
+            if (h == 0) return new SturgesBinStrategy().getAppropriateBinNr(allData);
             return (int)Math.Ceiling(range / h);
         }
 

@@ -167,7 +167,8 @@ namespace ChartLib.Elements.Histograms
         // The worker calls BeginInvoke in buildCharts, which needs a created handle, so loading is
         // deferred to HandleCreated when there is none yet.
         if (this.IsHandleCreated)
-          Task.Factory.StartNew(new Action(this.reportWorker_DoWork), TaskCreationOptions.AttachedToParent);
+          Task.Factory.StartNew(new Action(this.reportWorker_DoWork), TaskCreationOptions.AttachedToParent)
+            .ContinueWith(reportWorker_Failed, TaskContinuationOptions.OnlyOnFaulted);
         else
         {
           // Unsubscribing first keeps repeated initGUI calls from starting the load more than once
@@ -220,6 +221,20 @@ namespace ChartLib.Elements.Histograms
     private void HistogramMasterPanel_HandleCreated(object sender, System.EventArgs e)
     {
       Task Task1 = Task.Factory.StartNew(new Action(this.reportWorker_DoWork), TaskCreationOptions.AttachedToParent);
+      Task1.ContinueWith(reportWorker_Failed, TaskContinuationOptions.OnlyOnFaulted);
+    }
+
+    // A load that throws replaces the loading animation with its error.
+    private void reportWorker_Failed(Task task)
+    {
+      BeginInvoke(new Action(() =>
+      {
+        blankPanelLabel.Text = "The histograms could not be loaded:\n" + task.Exception.GetBaseException().Message;
+        blankPanelLabel.Dock = DockStyle.Fill;
+        blankPanelLabel.TextAlign = ContentAlignment.MiddleCenter;
+        Controls.Clear();
+        Controls.Add(blankPanelLabel);
+      }));
     }
 
     protected void OnEntryProcessed(object sender, HistogramEntryProcessedEventArgs data)

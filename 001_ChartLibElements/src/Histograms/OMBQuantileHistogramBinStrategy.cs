@@ -41,6 +41,8 @@ namespace ChartLib.Elements.Histograms
             double range = newxmax - newxmin;
             double h = iqr * Math.Pow(data.Count, -(1.0 / 3.0));
 
+            // A zero IQR gives no bin width, so Sturges' rule counts the bins instead.
+            if (h == 0) return new SturgesBinStrategy().getAppropriateBinNr(allData);
             return (int)Math.Ceiling(range / h);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using EnvironmentVariables;
 using Xunit;
 
@@ -71,6 +72,11 @@ namespace Tests
             sorted = Util.Sort2D(new double[,] { { 5, 4 }, { 1, 2 } });
             Assert.Equal(new double[,] { { 4, 5 }, { 2, 1 } }, sorted);
             Assert.Null(Util.Sort2D(new double[,] { { 1 } }, 2));
+
+            var rows = new float[,] { { 1, 3, 5 }, { 0, 0, 0 } };
+            Assert.Equal(new[] { 0, 2, ~2, ~3 }, new float[] { 1, 5, 4, 9 }.Select(v => Util.jaggedBinarySearch(rows, v)));
+            Assert.Equal(0, Util.jaggedBinarySearch(new float[,] { { 7 } }, 7));
+            Assert.Equal(new[] { 2, ~3 }, new double[] { 5, 9 }.Select(v => Util.jaggedBinarySearch(new double[,] { { 1, 3, 5 } }, v)));
         }
 
         [Fact]

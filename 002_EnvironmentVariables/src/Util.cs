@@ -196,7 +196,7 @@ namespace EnvironmentVariables
                 var resized = new Bitmap(w, h);
                 var gfx = Graphics.FromImage(resized);
                 gfx.InterpolationMode = mode;
-                gfx.PixelOffsetMode = PixelOffsetMode.Half;
+                gfx.PixelOffsetMode = pixelOffset;
 
                 gfx.DrawImage(img, 0, 0, w, h);
                 gfx.Dispose();
@@ -656,8 +656,8 @@ namespace EnvironmentVariables
             {
                 try
                 {
-                    PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available MBytes");
-                    return ramCounter.NextValue();
+                    using (PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available MBytes"))
+                        return ramCounter.NextValue();
                 }
                 catch
                 {
@@ -1030,13 +1030,13 @@ namespace EnvironmentVariables
             // Returns the index of an exact match, otherwise the bitwise complement of the final
             // left bound, which is negative; e.g. ~3 is -4. The searched row must be sorted
             // ascending.
-            while (left < right)
+            while (left <= right)
             {
 
                 mid = (left + right) >> 1;
                 comp = spec[searchDimension, mid];
                 if (comp < value) left = mid + 1;
-                else if (comp > value) right = mid;
+                else if (comp > value) right = mid - 1;
                 else
                 {
                     left = mid; found = true; break;
@@ -1053,13 +1053,13 @@ namespace EnvironmentVariables
             int mid = 0;
             double comp = 0; bool found = false;
 
-            while (left < right)
+            while (left <= right)
             {
 
                 mid = (left + right) >> 1;
                 comp = spec[searchDimension, mid];
                 if (comp < value) left = mid + 1;
-                else if (comp > value) right = mid;
+                else if (comp > value) right = mid - 1;
                 else
                 {
                     left = mid; found = true; break;
@@ -1136,7 +1136,7 @@ namespace EnvironmentVariables
                     {
                         macAddresses = mo["MacAddress"].ToString().Replace(":", "");
 
-                        if (String.IsNullOrEmpty(macAddresses))
+                        if (!String.IsNullOrEmpty(macAddresses))
                         {
                             break;
                         }

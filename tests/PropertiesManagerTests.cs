@@ -162,10 +162,22 @@ namespace Tests
             }
         }
 
+        /// <summary>A profile of the user's own: the first one made is the read-only factory schema.</summary>
+        private static T editable<T>(T profile) where T : AbstractPropertiesProfile
+        {
+            profile.makeEditable();
+            return profile;
+        }
+
         [Fact]
         public void IntEditKeepsTheOldValueOnRangeAndParseErrors()
         {
-            var p = new KitchenSinkProfile();
+            var factory = new KitchenSinkProfile();
+            Assert.Equal("4", item<IntPropertyItem>(factory, "Numbers").validate("7"));
+            Assert.Equal("Schema is not editable!\nCreate a new schema instead.", messages.Single());
+            messages.Clear();
+
+            var p = editable(new KitchenSinkProfile());
             var i = item<IntPropertyItem>(p, "Numbers");
             Assert.Equal("4", i.validate("11"));
             Assert.Equal("4", i.validate("abc"));
@@ -178,7 +190,7 @@ namespace Tests
         [Fact]
         public void DoubleEditTakesEitherDecimalSignAndRefusesOthers()
         {
-            var p = new KitchenSinkProfile();
+            var p = editable(new KitchenSinkProfile());
             var d = item<DoublePropertyItem>(p, "Numbers");
             Assert.Equal("0,25", d.validate("0,25"));
             Assert.Equal(0.25, p.ratio.get());
@@ -190,7 +202,7 @@ namespace Tests
         [Fact]
         public void StringEditRevertsBraces()
         {
-            var p = new KitchenSinkProfile();
+            var p = editable(new KitchenSinkProfile());
             var s = item<StringPropertyItem>(p, "Texts");
             Assert.Equal("plain", s.validate("a{b"));
             Assert.Equal("new", s.validate("new"));
@@ -200,7 +212,7 @@ namespace Tests
         [Fact]
         public void BoolToggleShowsTheTrueObjectsFieldsOnlyWhenChecked()
         {
-            var p = new KitchenSinkProfile();
+            var p = editable(new KitchenSinkProfile());
             var b = item<BooleanPropertyItem>(p, "Texts");
             Assert.Null(b.getChoice());
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(b.getControlElement(), new object[] { EventArgs.Empty });
@@ -211,7 +223,7 @@ namespace Tests
         [Fact]
         public void DropDownPickSetsTheValueAndShowsItsFields()
         {
-            var p = new Form1.DefaultProfile();
+            var p = editable(new Form1.DefaultProfile());
             var m = item<MultipleChoiceItem>(p, "Preprocessing");
             var box = (RadDropDownList)m.getControlElement();
             Assert.Equal("demo_user", m.getChoice().Single(x => x.isVisible(SoftwareVersionType.Academic)).ToString().Split('¦')[0]);
@@ -226,7 +238,7 @@ namespace Tests
         [Fact]
         public void CheckListSelectionBecomesTheValue()
         {
-            var p = new KitchenSinkProfile();
+            var p = editable(new KitchenSinkProfile());
             var m = item<MultiSelectObjectCheckboxItem>(p, "Picks");
             var list = (RadListView)m.getControlElement();
             using (var form = new Form())
@@ -241,7 +253,7 @@ namespace Tests
         [Fact]
         public void FolderAcceptsOnlyAnExistingPath()
         {
-            var p = new KitchenSinkProfile();
+            var p = editable(new KitchenSinkProfile());
             var d = item<DirectoryPropertyItem>(p, "Paths");
             Assert.Equal("", d.validate(Path.Combine(dir, "missing")));
             Assert.Equal(dir, d.validate(dir));
@@ -329,6 +341,8 @@ namespace Tests
             items(mine, "Numbers");
             ((KitchenSinkProfile)mine).count.set(9);
             Assert.True(mine.Changed);
+            Assert.Equal(9, ((KitchenSinkProfile)mine.copy()).count.get());
+            Assert.True(mine.Changed);
 
             answer = DialogResult.No;
             Assert.True(schemaPanel.LoosingFocus());
@@ -366,6 +380,9 @@ namespace Tests
 
             call(schemaPanel, "okButton_Click", null, null);
             Assert.Equal("Do you want to overwrite the existing schema: 'Fast'?", messages.Last());
+            answer = DialogResult.Yes;
+            call(schemaPanel, "okButton_Click", null, null);
+            Assert.Single(list.Nodes, n => n.Text == "Fast");
 
             list.SelectedNode = list.Nodes.First(n => n.Text == "TELVOTRO Factory Settings");
             call(schemaPanel, "removeButton_Click", null, null);
@@ -467,6 +484,35 @@ namespace Tests
             Assert.Equal("", new InputOutputStrategy().getDefaultOutput(new string[0]));
             Assert.Equal(dir, new InputOutputStrategy().getDefaultOutput(new[] { Path.Combine(dir, "x.raw") }));
             Assert.Equal("", new SpecificOutputStrategy("").getDefaultOutput(null));
+
+            var note = new StringProperty(null, "Note");
+            Assert.True(note.set("x"));
+            Assert.Equal("x", note.get());
+            var fresh = new ChoiceProperty(null, "Method", null, new object[] { new Form1.NONE(), new Form1.FILO(), new Form1.FIFO() });
+            var loaded = new ChoiceProperty(new Form1.FILO(), "Method", null, new object[] { new Form1.NONE() });
+            loaded.update(fresh);
+            Assert.Equal(new[] { "FILO", "NONE", "FIFO" }, loaded.getChoices().Select(c => c.ToString()));
+        }
+
+        [Fact]
+        public void PanelRefreshReleasesTheItemsItReplacedAndClearDisposesEveryName()
+        {
+            var p = new KitchenSinkProfile();
+            p.initItems();
+            var numbers = p.Cast<KeyValuePair<string, PropertiesCollection>>().Single(c => c.Key == "Numbers").Value;
+            using (var panel = new PropertiesPanel(SoftwareVersionType.Academic))
+            {
+                panel.setPropertiesCollection(numbers, false);
+                panel.build();
+                var firstEditors = field<List<AbstractPropertyItem>>(panel, "uiElementsThatNeedDisposal").Select(i => i.getControlElement()).ToList();
+                panel.triggerRefresh();
+                panel.triggerRefresh();
+                Assert.All(firstEditors, c => Assert.True(c.IsDisposed));
+                var names = field<TableLayoutPanel>(panel, "left").Controls.Cast<Control>().ToList();
+                Assert.Equal(2, names.Count);
+                panel.ClearItems(false);
+                Assert.All(names, c => Assert.True(c.IsDisposed));
+            }
         }
     }
 }

@@ -125,8 +125,8 @@ namespace PropertiesManagerNS
             ValueChangingEventArgs e = new ValueChangingEventArgs(this, this.value, v);
 
             this.OnValueChanging(e);
-            // Equals is called on the current value, so a null current value throws here.
-            if (!e.Cancel && !this.value.Equals(v))
+            // The static Equals lets a null current value be replaced too.
+            if (!e.Cancel && !Equals(this.value, v))
             {
                 this.value = v;
                 OnValueChanged(new ValueChangedEventArgs(this, v));

@@ -215,12 +215,12 @@ namespace PropertiesManagerNS
         
         public void saveAs(string dest)
         {
+            // The editable flag is switched with tmpSet only around the write, below Advanced,
+            // and then put back, also when the write fails. Errors are only written to the
+            // console, so callers get no failure signal.
+            bool edit = editable.get();
             try
             {
-                // The editable flag is switched with tmpSet only around the write, below Advanced,
-                // and then put back. Errors are only written to the console, so callers get no
-                // failure signal.
-                bool edit = editable.get();
                 dest = dest.Replace("\\", "/");
                 if (softwareVersion != SoftwareVersionType.Advanced)
                 {
@@ -228,12 +228,15 @@ namespace PropertiesManagerNS
                 }
                 ProfileSerializer.serializeProfile(this, dest);
                 _changed = false;
-                editable.tmpSet(edit);
             }
             catch (Exception e)
             {
                 Console.WriteLine(e);
                 Console.WriteLine(e.StackTrace);
+            }
+            finally
+            {
+                editable.tmpSet(edit);
             }
         }
         /// <summary>
@@ -411,8 +414,8 @@ namespace PropertiesManagerNS
 
         /// <summary>
         /// Deep copy by a round trip through a temp file. The copy keeps this profile's
-        /// fileDestination, so saving the copy overwrites the same file. Returns this if any step
-        /// throws.
+        /// fileDestination, so saving the copy overwrites the same file, and this profile keeps
+        /// its Changed flag. Returns this if any step throws.
         /// </summary>
         public AbstractPropertiesProfile copy()
         {
@@ -420,7 +423,9 @@ namespace PropertiesManagerNS
             {
                 String tempDest = Path.GetTempPath().Replace("\\", "/");
                 tempDest += "tmp_settings_schema"; //delete afterwards
+                bool changed = _changed;
                 saveAs(tempDest);
+                _changed = changed;
                 AbstractPropertiesProfile copy = load(tempDest);
                 File.Delete(tempDest);
                 copy.fileDestination = fileDestination;

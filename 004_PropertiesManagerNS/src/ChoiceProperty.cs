@@ -21,13 +21,14 @@ namespace PropertiesManagerNS
         protected List<object> choices = new List<object>();
 
         /// <summary>
-        /// The initial value always ends up in the list. It is added first unless the given choices
-        /// already contain it, in which case the given order is kept. Example: v = A, choices = {A,
-        /// B} gives [A, B]; v = A, choices = {B} gives [A, B]; choices = null gives [A].
+        /// A non-null initial value always ends up in the list. It is added first unless the given
+        /// choices already contain it, in which case the given order is kept. Example: v = A, choices
+        /// = {A, B} gives [A, B]; v = A, choices = {B} gives [A, B]; choices = null gives [A]. A null
+        /// value is no choice.
         /// </summary>
         public ChoiceProperty(object v, string name, string description = null, object[] choices = null, SoftwareVersionType version = SoftwareVersionType.DEFAULT_VERSION, String sortingKey = null) : base(v, name, description, version, sortingKey)
         {
-            if (choices == null || !choices.Contains(v))
+            if (v != null && (choices == null || !choices.Contains(v)))
             {
                 this.choices.Add(v);
             }

@@ -145,7 +145,7 @@ namespace PropertiesManagerNS
                 // All closing braces are stripped from the choices, so a choice containing a brace
                 // loses it on load.
                 temp2 = temp2.Replace("}", "");
-                var ch = temp2.Split('\u001B');
+                var ch = (!string.IsNullOrEmpty(temp2)) ? temp2.Split('\u001B') : new string[0];
                 return new StringMultiSelectProperty(vs, vp[0], (String.IsNullOrEmpty(vp[1])) ? null : vp[1], ch, parsedVersion);
             }
             catch (Exception)

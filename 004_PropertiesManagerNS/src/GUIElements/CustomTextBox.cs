@@ -23,8 +23,8 @@ namespace PropertiesManagerNS.GUIElements
         protected override void OnPaint(PaintEventArgs e)
         {
 
-            var brush = new SolidBrush(this.ForeColor);
-            e.Graphics.DrawString(this.Text, this.Font, brush, 0, 0);
+            using (var brush = new SolidBrush(this.ForeColor))
+                e.Graphics.DrawString(this.Text, this.Font, brush, 0, 0);
         }
     }
 }

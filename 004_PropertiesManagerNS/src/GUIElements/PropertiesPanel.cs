@@ -37,6 +37,11 @@ namespace PropertiesManagerNS.GUIElements
         /// disposed together when the collection changes or the panel is disposed.
         /// </summary>
         private List<AbstractPropertyItem> uiElementsThatNeedDisposal = new List<AbstractPropertyItem>();
+        /// <summary>
+        /// The items a refresh replaced. A refresh runs inside the event of one of them, so they
+        /// are disposed at the next clear.
+        /// </summary>
+        private List<AbstractPropertyItem> replacedItems = new List<AbstractPropertyItem>();
 
         public event EventHandler<PropertyCreatingEventArgs> PropertyItemCreating; // this is an event passed from each UIProperty and triggered for each UI element that is to be created -> can be used to alter the appearance
 
@@ -129,8 +134,8 @@ namespace PropertiesManagerNS.GUIElements
             int verticalVal = this.scrollPanel.VerticalScrollbar.Value;
 
             this.BeginInit();
-            // A refresh keeps the old items undisposed, but still appends the new ones to
-            // uiElementsThatNeedDisposal, so the list grows with every refresh until a full clear.
+            // A refresh keeps the old items undisposed until the next clear, since the item that
+            // asked for it is still in its own event.
             ClearItems(fromChangedProperty);                
             left.SuspendLayout();
             right.SuspendLayout();
@@ -171,16 +176,20 @@ namespace PropertiesManagerNS.GUIElements
         }
 
         /// <summary>
-        /// fromRebuild true keeps the item objects alive and only drops their controls. false also
-        /// disposes them and empties the ownership list.
+        /// Disposes the items an earlier refresh replaced. fromRebuild true then keeps the current
+        /// items alive, to be disposed at the next clear, and only drops their controls. false
+        /// also disposes them and empties the ownership list.
         /// </summary>
         public void ClearItems(bool fromRebuild)
         {
+            foreach (AbstractPropertyItem c in replacedItems)
+                c.Dispose();
+            replacedItems.Clear();
             scrollPanel.Controls.Clear();
             tip.RemoveAll();
             // Only the left-column labels are disposed here. The right-column controls come from
             // the items, so they are released when the items are disposed.
-            foreach (Control c in left.Controls)
+            foreach (Control c in left.Controls.Cast<Control>().ToList())
                 c.Dispose();
             left.Controls.Clear();
             right.Controls.Clear();
@@ -191,8 +200,10 @@ namespace PropertiesManagerNS.GUIElements
             {
                 foreach (AbstractPropertyItem c in uiElementsThatNeedDisposal)
                     c.Dispose();
-                uiElementsThatNeedDisposal.Clear();
             }
+            else
+                replacedItems.AddRange(uiElementsThatNeedDisposal);
+            uiElementsThatNeedDisposal.Clear();
         }
 
         /// <summary>

@@ -200,8 +200,11 @@ namespace PropertiesManagerNS.GUIElements
 
                 if (dlgResult == DialogResult.Yes)
                 {
-                    File.Copy(dlg.FileName, folder + "/" + fInfo.Name, true);
+                    // A file picked from the schemas folder itself is already in place.
+                    if (Path.GetFullPath(dlg.FileName) != Path.GetFullPath(file))
+                        File.Copy(dlg.FileName, folder + "/" + fInfo.Name, true);
                     SchemaNode sn = new SchemaNode(AbstractPropertiesProfile.load(folder + "/" + fInfo.Name));
+                    removeSchemaNode(sn.AnalysisProfile.getSchemaName());
                     fileList.Nodes.Add(sn);
                     // The list is re-sorted after an import. This can move the default schema off
                     // the top slot that buildFileList gave it.
@@ -613,6 +616,7 @@ namespace PropertiesManagerNS.GUIElements
 
                     //Node.IsDefault is set to false by default. No additional check required.
                     SchemaNode foundNode = new SchemaNode(currentProfile);
+                    removeSchemaNode(currentProfile.getSchemaName());
                     fileList.Nodes.Add(foundNode);
                     fileList.Sort();
 
@@ -626,6 +630,16 @@ namespace PropertiesManagerNS.GUIElements
             {
                 RadMessageBox.Show(FindForm(), "Schema with this name already exists!", "Permission Denied", MessageBoxButtons.OK, RadMessageIcon.Info);
             }
+        }
+
+        /// <summary>
+        /// Drops the node of an overwritten schema file, so the list holds one node per file.
+        /// </summary>
+        private void removeSchemaNode(string schemaName)
+        {
+            RadTreeNode old = fileList.Nodes.FirstOrDefault(x => ((SchemaNode)x).AnalysisProfile.getSchemaName() == schemaName);
+            if (old != null)
+                fileList.Nodes.Remove(old);
         }
 
         private void cancelButton_Click(object sender, EventArgs e)

@@ -29,9 +29,7 @@ namespace PropertiesManagerNS.PropertyItems
         public AbstractPropertyItem(string description, EnvironmentVariables.SoftwareVersionType softwareVersion, bool editable, string sortingKey)
         {
             this.description = description;
-            // The editable argument is not stored here; editable is always true after
-            // construction.
-            this.editable = true;
+            this.editable = editable;
             this.sortingKey = sortingKey;
             SOFTWAREVERSION = softwareVersion;
         }

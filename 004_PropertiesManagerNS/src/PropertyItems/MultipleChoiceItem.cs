@@ -82,7 +82,9 @@ namespace PropertiesManagerNS.PropertyItems
             if (sender is StringChoiceProperty)
             {
                 // initChoices appends to Items without clearing them, so they are cleared here to
-                // avoid duplicate entries.
+                // avoid duplicate entries. Clearing is no pick, so the handler is detached first;
+                // initChoices attaches it again.
+                comboBox.SelectedIndexChanging -= comboBox_SelectedIndexChanging;
                 comboBox.Items.Clear();
 
                 List<object> choices = ((StringChoiceProperty)sender).getChoices();

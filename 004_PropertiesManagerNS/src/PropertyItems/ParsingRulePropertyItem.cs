@@ -71,19 +71,21 @@ namespace PropertiesManagerNS.PropertyItems
 
         void parsingRuleEditor_Click(object sender, EventArgs e)
         {
-            ParsingRuleEditorForm parsingRuleEditrWindow = new ParsingRuleEditorForm(getAllKeywords(), null, prop.AllowCustomToken);
-            parsingRuleEditrWindow.Icon = parsingRuleEditor.FindForm().Icon;
-            parsingRuleEditrWindow.Text = "Parsing Rule Editor";
-            parsingRuleEditrWindow.ShowInTaskbar = false;
-            // The dialog starts from the shown text, and the box is refreshed from the property
-            // after set, so it shows whatever the property accepted.
-            parsingRuleEditrWindow.ParsingRuleString = parsingRuleEditor.Text;
-            parsingRuleEditrWindow.StartPosition = FormStartPosition.CenterParent;
-            DialogResult result = parsingRuleEditrWindow.ShowDialog(parsingRuleEditor.FindForm());
-            if (result == DialogResult.OK)
+            using (ParsingRuleEditorForm parsingRuleEditrWindow = new ParsingRuleEditorForm(getAllKeywords(), null, prop.AllowCustomToken))
             {
-                prop.set(parsingRuleEditrWindow.ParsingRuleString);
-                this.parsingRuleEditor.Text = prop.get().ToString();
+                parsingRuleEditrWindow.Icon = parsingRuleEditor.FindForm().Icon;
+                parsingRuleEditrWindow.Text = "Parsing Rule Editor";
+                parsingRuleEditrWindow.ShowInTaskbar = false;
+                // The dialog starts from the shown text, and the box is refreshed from the property
+                // after set, so it shows whatever the property accepted.
+                parsingRuleEditrWindow.ParsingRuleString = parsingRuleEditor.Text;
+                parsingRuleEditrWindow.StartPosition = FormStartPosition.CenterParent;
+                DialogResult result = parsingRuleEditrWindow.ShowDialog(parsingRuleEditor.FindForm());
+                if (result == DialogResult.OK)
+                {
+                    prop.set(parsingRuleEditrWindow.ParsingRuleString);
+                    this.parsingRuleEditor.Text = prop.get().ToString();
+                }
             }
         }
 

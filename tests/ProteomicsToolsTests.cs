@@ -44,6 +44,10 @@ namespace Tests
             var h = new ChemicalFormula("H2O");
             h.add("NH3");
             Assert.Equal(35.037114, h.getMonoisotopicMass().Value, 5);
+            var signed = new ChemicalFormula("-H2-O+C2-N+S");
+            Assert.Equal(new[] { -2, -1, 2, -1, 1 }, new[] { "H", "O", "C", "N", "S" }.Select(signed.getElementCount));
+            Assert.True(new ChemicalFormula("+13C6-C6").isIsotopicLabel());
+            Assert.False(new ChemicalFormula("+13C6").isIsotopicLabel());
             Assert.False(ChemicalFormula.isValid("Xx2"));
             Assert.Throws<InvalidOperationException>(() => new ChemicalFormula("Xx2"));
         }
@@ -100,6 +104,13 @@ namespace Tests
             Assert.True(factory.allowLoss(factory.getCommonLossType(CommonLossTypes.NH3), "KRPTIDE", ion));
             Assert.True(factory.allowLoss(factory.getCommonLossType(CommonLossTypes.H2O), "PEPTIDE", new FragmentIon { Type = IonTypes.y, Position = 4 }));
             Assert.False(factory.allowLoss(factory.getCommonLossType(CommonLossTypes.H2O), "PEPTIDE", new FragmentIon { Type = IonTypes.x, Position = 3 }));
+
+            var phospho = new ModificationObject("Phospho (STY)", "+H+O3+P", "", ModificationPositionType.anywhere, ModificationType.Variable);
+            phospho.addSite("S", new List<ModificationNeutralLossType> { new ModificationNeutralLossType("H3PO4", "+H3+O4+P", "") });
+            var h3po4 = factory.getCommonLossType(CommonLossTypes.Phosphorylation);
+            Assert.True(factory.allowLoss(h3po4, "PEPSIDE", new FragmentIon { Type = IonTypes.y, Position = 4 }, 3, phospho));
+            Assert.False(factory.allowLoss(h3po4, "PEPSIDE", new FragmentIon { Type = IonTypes.y, Position = 5 }, 3, phospho));
+            Assert.False(factory.allowLoss(h3po4, "PEPSIDE", new FragmentIon { Type = IonTypes.y, Position = 4 }));
         }
 
         private class FragmentIon : IFragmentIon
@@ -117,6 +128,7 @@ namespace Tests
             Assert.Equal("Serum albumin", fields["desc"]);
             Assert.Equal(rule.getParsableString(), ParsingRule.ParseString(rule.getParsableString()).getParsableString());
             Assert.Equal(rule.getParsableString(), ParsingRule.ParseBytes(rule.ToByte()).getParsableString());
+            Assert.Equal("P12345", ParsingRule.ParseString(rule.getParsableString()).Parse(">sp|P12345|ALBU_HUMAN Serum albumin")["id"]);
 
             var fasta = new FASTAParsingRule(rule, "entry");
             Assert.Equal("ALBU_HUMAN", fasta.getInferenceGroup(fields));
@@ -157,6 +169,7 @@ namespace Tests
             foreach (IDigestHash hash in new IDigestHash[] { new DefaultHash(), new ProteinHash(), new FNV1(), new DJB2(), new RollingHash(), new SDBM() })
                 Assert.Equal(hash.computeHash("PEPTI"), hash.computeHash("MKPEPTIDEK", 2, 5));
             Assert.NotEqual(new FNV1().computeHash("PEPTI"), new FNV1().computeHash("PEPTD"));
+            Assert.NotEqual(new RollingHash().computeHash("PEPTIDEK"), new RollingHash().computeHash("AAAAAAAK"));
         }
 
         [Fact]
@@ -203,12 +216,20 @@ namespace Tests
             Assert.Equal(GONamespace.Component, annotations.getAnnotation("P12345", new HashSet<GONamespace> { GONamespace.Component }).Single().Namespace);
             Assert.Equal(GOEvidence.Unknown, annotations.GetAllEntries()["Q99999"].Single().Evidence);
             Assert.Empty(annotations.getAnnotation("NOPE"));
+            annotations.FlushEntries();
+            Assert.Equal(2, annotations.getAllGOIDs("P12345").Count);
 
             string saved = Path.Combine(dir, "tiny.goannotation");
             annotations.saveAs(saved);
             var loaded = new ManagedGeneAnnotationFile(saved, false);
             Assert.Equal(new[] { "GO:0005504", "GO:0005576" }, loaded.getAllGOIDs("P12345").OrderBy(x => x));
             Assert.Equal(GOEvidence.IDA, loaded.GetAllEntries()["P12345"].First(e => e.OntologyID == "GO:0005576").Evidence);
+            string copy = Path.Combine(dir, "copy.goannotation");
+            new ManagedGeneAnnotationFile(saved).saveAs(copy);
+            var headerOnly = new ManagedGeneAnnotationFile(copy);
+            Assert.Equal(2, new ManagedGeneAnnotationFile(copy, false).getAllGOIDs("P12345").Count);
+            File.Delete(copy);
+            Assert.Empty(headerOnly.getAnnotation("P12345"));
             Assert.Equal(GONamespace.Function, ManagedGeneAnnotationFile.parseNamespace("molecular_function"));
         }
 

@@ -518,7 +518,7 @@ namespace ProteomicsTools.Molecule
                 mod += cterm;
                 ++counter;
                 // After six shuffles that all reproduce the input, the call gives up.
-                if (counter > 5)
+                if (counter > 5 && CMID.Equals(mod))
                     throw new InvalidOperationException("Selected Sequence \"" + CMID + "\" can not be shuffled");
             }
             while (CMID.Equals(mod));

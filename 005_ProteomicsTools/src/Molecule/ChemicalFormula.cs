@@ -44,22 +44,19 @@ namespace ProteomicsTools.Molecule
             {
                 //parse solution formula into parts with + and - signs.  Get info from each part separately
                 string[] parts = formula.Split('+');
-                // parts[0] is whatever precedes the first '+', which is empty for a leading '+',
-                // so the loop starts at 1. The last part is left for the '-' split below.
-                for (int i = 1; i < parts.Length - 1; i++)
+                // parts[0] is whatever precedes the first '+': empty for a leading '+', the
+                // negative terms for a leading '-'. In "+C2-H3-O" the '+' part "C2-H3-O" has the
+                // positive piece "C2", and "H3" and "O" are negative: in each '+' part the pieces
+                // after a '-' are negative.
+                foreach (string part in parts)
                 {
-                    this.parsePosPart(parts[i]);
-                }
+                    string[] subParts = part.Split('-');
+                    this.parsePosPart(subParts[0]);
 
-                // In "+C2-H3-O" the last '+' part is "C2-H3-O". Its first piece "C2" is positive
-                // and "H3" and "O" are negative. Signed parts after the first '-' must therefore
-                // all be negative.
-                string[] subParts = parts[parts.Length - 1].Split('-');
-                this.parsePosPart(subParts[0]);
-
-                for (int i = 1; i < subParts.Length; i++)
-                {
-                    this.parseNegPart(subParts[i]);
+                    for (int i = 1; i < subParts.Length; i++)
+                    {
+                        this.parseNegPart(subParts[i]);
+                    }
                 }
             }
             else
@@ -526,19 +523,19 @@ namespace ProteomicsTools.Molecule
         }
 
         /// <summary>
-        /// True only when every stored count is zero, including an empty formula.
+        /// True when the isotope counts of each element sum to zero, as in the heavy label
+        /// "+13C6-C6", and for an empty formula.
         /// </summary>
         public bool isIsotopicLabel()
         {
             Dictionary<string, int> numOfIsotopeForElement = new Dictionary<string, int>();
             foreach (KeyValuePair<string, IsotopeCount> kvp in this.IsotopeCountDic)
             {
-                if(kvp.Value.Count!=0)
-                {
-                    return false;
-                }
+                int count;
+                numOfIsotopeForElement.TryGetValue(kvp.Value.PrimaryIsotopeAtomicSymbol, out count);
+                numOfIsotopeForElement[kvp.Value.PrimaryIsotopeAtomicSymbol] = count + kvp.Value.Count;
             }
-            return true;
+            return numOfIsotopeForElement.Values.All(count => count == 0);
         }
 
         /// <summary>

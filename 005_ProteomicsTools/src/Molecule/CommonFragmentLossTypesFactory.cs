@@ -16,6 +16,7 @@ namespace ProteomicsTools.Molecule
     {
         #region Properties
         private static CommonFragmentLossTypesFactory instance;
+        private static readonly object instanceLock = new object();
         private Dictionary<CommonLossTypes, LossType> commonLossTypeDictionary = new Dictionary<CommonLossTypes, LossType>();
         private Dictionary<CommonLossTypes, LossType> legacyLossTypeDictionary = new Dictionary<CommonLossTypes, LossType>();
         /// <summary>
@@ -59,13 +60,16 @@ namespace ProteomicsTools.Molecule
 
         #region Factory Methods
         /// <summary>
-        /// The null check is not locked, so concurrent first calls may create separate instances.
+        /// The null check is locked, so concurrent first calls share one instance.
         /// </summary>
         public static void buildInstance()
         {
-            if(instance == null)
+            lock (instanceLock)
             {
-                instance = new CommonFragmentLossTypesFactory();
+                if(instance == null)
+                {
+                    instance = new CommonFragmentLossTypesFactory();
+                }
             }
         }
 
@@ -76,9 +80,12 @@ namespace ProteomicsTools.Molecule
 
         public static CommonFragmentLossTypesFactory getInstance()
         {
-            if(instance == null)
+            lock (instanceLock)
             {
-                instance = new CommonFragmentLossTypesFactory();
+                if(instance == null)
+                {
+                    instance = new CommonFragmentLossTypesFactory();
+                }
             }
             return instance;
         }
@@ -315,14 +322,16 @@ namespace ProteomicsTools.Molecule
         private bool allowModificationSpecificLoss(string sequence, IFragmentIon ion, int modPosInSeq, ModificationObject mod)
         {
             bool retVal = false;
-            // Requires modPosInSeq to be a valid index and mod to be non-null. The defaults -1 and
-            // null throw here.
+            // Without a modification and its position (the defaults null and -1) no modification
+            // specific loss is allowed.
+            if (mod == null || modPosInSeq < 0)
+                return false;
             string aa = sequence[modPosInSeq].ToString();
             if (mod.getSiteSpecificLossType(aa).Count > 0)
             {
                 bool fromLeftSide = IonTypeSide.getInstance().fromLeftSide(ion.Type);
                 //if mod is at second residue of peptide sequence, skip it bc we're probably looking at a missing residue at the first residue of the peptide sequence, which is usually a methionine with a lot of neutral losses
-                if (ion.Position == (fromLeftSide ? (modPosInSeq + 1) : (sequence.Length - modPosInSeq + 1)))
+                if (ion.Position == (fromLeftSide ? (modPosInSeq + 1) : (sequence.Length - modPosInSeq)))
                 {
                     retVal = true;
                 }

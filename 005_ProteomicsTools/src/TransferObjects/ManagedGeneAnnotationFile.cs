@@ -274,9 +274,14 @@ namespace ProteomicsTools.TransferObjects
             }
         }
 
+        /// <summary>
+        /// Like ClearEntries, a file with no path keeps its entries, since there is nothing to
+        /// reload them from.
+        /// </summary>
         public void FlushEntries()
         {
-            this.allEntries = null;
+            if (filePath != null)
+                this.allEntries = null;
         }
 
         public void LoadEntries()
@@ -296,19 +301,20 @@ namespace ProteomicsTools.TransferObjects
             //before we return it.
             var ae = allEntries;
             // Lazy load: the first caller reads all entries from filePath under the lock. Any read
-            // error is swallowed and leaves allEntries null, so callers such as getAnnotation get
-            // null back.
+            // error is swallowed and leaves allEntries null, so callers get null back.
             if (ae == null)
             {
-                // Another thread waiting here reloads the entries again after the first finishes,
-                // because the null check is not repeated inside the lock.
+                // A thread that waited here takes the entries the first one loaded.
                 lock (ENTRIESLOCK)
                 {
                     Stream stream = null;
                     try
                     {
-                        stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        loadEntriesFromStream(stream);
+                        if (allEntries == null)
+                        {
+                            stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                            loadEntriesFromStream(stream);
+                        }
                     }
                     catch { }
                     finally
@@ -331,8 +337,10 @@ namespace ProteomicsTools.TransferObjects
         {
             List<GeneAnnotationEntry> all = new List<GeneAnnotationEntry>();
             var entries = Entries;
-            foreach (var x in entries)
-                all.AddRange(x.Value);
+            // Entries that could not be loaded give an empty list.
+            if (entries != null)
+                foreach (var x in entries)
+                    all.AddRange(x.Value);
             return all;
         }
         #endregion ***** Read Only Properties *****
@@ -396,9 +404,8 @@ namespace ProteomicsTools.TransferObjects
             List<IGeneAnnotation> ret = null;
             var entries = Entries;
             List<GeneAnnotationEntry> o = null;
-            // An unknown protein ID gives an empty list, never null, as long as the entries
-            // loaded.
-            if (entries.TryGetValue(proteinID, out o))
+            // An unknown protein ID, or entries that could not be loaded, give an empty list.
+            if (entries != null && entries.TryGetValue(proteinID, out o))
             {
                 if (filter != null)
                     ret = o.Where(x => filter.Contains(x.Namespace)).Cast<IGeneAnnotation>().ToList();
@@ -465,15 +472,16 @@ namespace ProteomicsTools.TransferObjects
                 // it is complete, so a failed write leaves the old file intact.
                 string tmpDest = destination + "tmp";
                 stream = new FileStream(tmpDest, FileMode.Create, FileAccess.Write, FileShare.None);
-                // filePath is switched to the new destination before the write succeeds. Errors
-                // are swallowed, so a failed save is silent.
-                filePath = destination;
+                // Entries not loaded yet are read from the old filePath while writing, so it is
+                // switched to the new destination only once the file is there. Errors are
+                // swallowed, so a failed save is silent.
                 saveToStream(stream);
                 stream.Close();
                 stream = null;
                 if (File.Exists(destination))
                     File.Delete(destination);
                 File.Move(tmpDest, destination);
+                filePath = destination;
             }
             catch { }
             finally
@@ -549,9 +557,10 @@ namespace ProteomicsTools.TransferObjects
             // instance first.
             stream.Position = entriesOffset;
             loadingCanceled = false;
-            allEntries = new Dictionary<string, List<GeneAnnotationEntry>>(nrOfEntries);
+            // Filled aside and published once complete, so no reader sees a partial dictionary.
+            var entries = new Dictionary<string, List<GeneAnnotationEntry>>(nrOfEntries);
             // CancelLoading, called from another thread or from the progress event, stops the loop
-            // and sets allEntries to null so no partial dictionary stays.
+            // and leaves allEntries null so no partial dictionary stays.
             for (int i = 0; i < nrOfEntries && !loadingCanceled; i++)
             {
                 //read the protein key followed by the number of entries for that particular protein key or gene id.
@@ -576,11 +585,10 @@ namespace ProteomicsTools.TransferObjects
                     DataEntriesLoading(this, new Tuple<int, int>(i, nrOfEntries));
                 }
 
-                allEntries[key] = entriesThatKey;
+                entries[key] = entriesThatKey;
             }
 
-            if (loadingCanceled)
-                allEntries = null;
+            allEntries = loadingCanceled ? null : entries;
 
             if (FinishedLoading != null && !loadingCanceled)
                 FinishedLoading(this, null);
@@ -652,12 +660,13 @@ namespace ProteomicsTools.TransferObjects
         /// <returns></returns>
         public static ManagedGeneAnnotationFile load(string path, bool onlyHeader)
         {
-            // The stream is not closed if loading throws.
-            Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-            ManagedGeneAnnotationFile manager = loadFromStream(stream, onlyHeader);
-            manager.filePath = path;
-            stream.Close();
-            return manager;
+            // The stream is closed also if loading throws.
+            using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                ManagedGeneAnnotationFile manager = loadFromStream(stream, onlyHeader);
+                manager.filePath = path;
+                return manager;
+            }
         }
 
         public static ManagedGeneAnnotationFile CreateFromGAF(string path)
@@ -675,11 +684,13 @@ namespace ProteomicsTools.TransferObjects
             }
             sr.Close();
 
-            sr = new StreamReader(path);
-            // GAF column indices: protein ID 1, namespace 8, evidence 6, GO ID 4, with no term
-            // column, so every annotation becomes NEEDS_ONTOLOGY.
-            ManagedGeneAnnotationFile man = CreateFromStreamReader(sr, '\t', 1, -1, 8, 6, 4, hasHeader: false, isGAF: true);
-            sr.Close();
+            ManagedGeneAnnotationFile man;
+            using (sr = new StreamReader(path))
+            {
+                // GAF column indices: protein ID 1, namespace 8, evidence 6, GO ID 4, with no term
+                // column, so every annotation becomes NEEDS_ONTOLOGY.
+                man = CreateFromStreamReader(sr, '\t', 1, -1, 8, 6, 4, hasHeader: false, isGAF: true);
+            }
 
             man.originalFileName = path;
             man.description = description.ToString();
@@ -697,13 +708,15 @@ namespace ProteomicsTools.TransferObjects
             if (path.ToLower().EndsWith(".gaf"))
                 return CreateFromGAF(path);
 
-            StreamReader sr = new StreamReader(path);
-            ManagedGeneAnnotationFile man = CreateFromStreamReader(sr, seperator, proteinIDColumn, termColumn, nameSpaceColumn, evidenceColumn, goIDColumn,
-                hasHeader: hasHeader);
+            ManagedGeneAnnotationFile man;
+            using (StreamReader sr = new StreamReader(path))
+            {
+                man = CreateFromStreamReader(sr, seperator, proteinIDColumn, termColumn, nameSpaceColumn, evidenceColumn, goIDColumn,
+                    hasHeader: hasHeader);
+            }
 
             man.originalFileName = path;
             man.name = EnvironmentVariables.FileUtil.getFileName(path, trimExtension: true);
-            sr.Close();
             
             return man;
         }

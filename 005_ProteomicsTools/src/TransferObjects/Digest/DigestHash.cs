@@ -211,8 +211,9 @@ namespace ProteomicsTools.TransferObjects.Digest
         /// <param name="rollingLength">Length of the rolling.</param>
         public RollingHash(int rollingLength)
         {
-            this.rollingMask = getRollingMask(rollingLength);
             shiftwidth = getShiftWidth(rollingLength);
+            // The mask keeps the whole window: rollingLength characters of shiftwidth bits each.
+            this.rollingMask = getRollingMask(rollingLength * shiftwidth);
         }
 
         public long getRollingMask(int length)
@@ -240,9 +241,9 @@ namespace ProteomicsTools.TransferObjects.Digest
         {
             long hash = 0;
 
-            long rollingMask = getRollingMask(length);
-
             int shiftwidth = getShiftWidth(length);
+
+            long rollingMask = getRollingMask(length * shiftwidth);
 
             for (int i = offset; i < offset + length; i++)
             {
@@ -266,7 +267,8 @@ namespace ProteomicsTools.TransferObjects.Digest
         {
             long hash = lastHash;
             hash = (hash << shiftwidth) ^ (nextChar - charOffset);
-            // The mask keeps just the low bits, which limits the hash to the mask width.
+            // The mask keeps just the low bits, which limits the hash to the mask width, so a
+            // character drops out once it is shifted past the window.
             hash = hash & mask;
 
             return hash;

@@ -85,9 +85,9 @@ namespace ProteomicsTools.TransferObjects.Parsing
                 if (parsingTokens[lastToken] is SplitToken)
                 {
                     // A leading separator skips everything up to and including its first
-                    // occurrence. If it is absent, IndexOf gives -1, so the start becomes the
-                    // separator length minus one rather than an error.
-                    currentStartPosition = toParse.IndexOf(parsingTokens[lastToken].Token) + parsingTokens[lastToken].Token.Length;
+                    // occurrence. If it is absent, parsing starts at the beginning.
+                    int leading = toParse.IndexOf(parsingTokens[lastToken].Token);
+                    currentStartPosition = leading < 0 ? 0 : leading + parsingTokens[lastToken].Token.Length;
                     lastToken++;
                 }
 
@@ -134,7 +134,7 @@ namespace ProteomicsTools.TransferObjects.Parsing
                     {
                         if (i >= 0 && parsingTokens[i] is KeywordToken)
                         {
-                            resultDict[parsingTokens[i].Token] = str;
+                            resultDict[parsingTokens[i].Token] = str.Trim();
                         }
                         else
                         {
@@ -297,8 +297,8 @@ namespace ProteomicsTools.TransferObjects.Parsing
             {
                 if (!string.IsNullOrEmpty(parseToks[i]))
                 {
-                    // Keyword tokens keep their brackets, so a field's dictionary key reads, for
-                    // example, "[id]".
+                    // KeywordToken drops the brackets, so a field's dictionary key reads, for
+                    // example, "id".
                     if (keywords.Contains(parseToks[i]))
                     {
                         tokens.Add(new KeywordToken(parseToks[i]));
@@ -323,8 +323,8 @@ namespace ProteomicsTools.TransferObjects.Parsing
         }
 
         /// <summary>
-        /// Keyword tokens already carry their brackets from generate, so the extra wrapping here
-        /// gives "[[id]]" for such a token.
+        /// Keyword tokens hold their names without brackets, so they are written as "[id]", the
+        /// form generate reads back.
         /// </summary>
         public string getRuleString(char delimiter)
         {

@@ -134,10 +134,9 @@ namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
             Type = type;
 
 
-            // As in setTitle, the Replace results are discarded.
-            this.Title.Replace("[", "\\[");
-            this.Title.Replace("]", "\\]");
-            this.Title.Replace(MID_MOD_SEPARATOR.ToString(), "\\" + MID_MOD_SEPARATOR.ToString());
+            this.Title = this.Title.Replace("[", "\\[");
+            this.Title = this.Title.Replace("]", "\\]");
+            this.Title = this.Title.Replace(MID_MOD_SEPARATOR.ToString(), "\\" + MID_MOD_SEPARATOR.ToString());
             this.mass = mass;
             cumulative = isCumulativeTotalChemForm();
             this.editable = editable;
@@ -491,14 +490,13 @@ namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
         }
 
         /// <summary>
-        /// This adds to the set directly and does not empty the expanded set, so ExpandedSynonyms
-        /// can stay stale until it is refreshed.
+        /// Each synonym is added as by addSynonym, which empties the expanded set.
         /// </summary>
         public void addSynonyms(List<string> list)
         {
             foreach (string synonym in list)
             {
-                Synonyms.Add(synonym);
+                addSynonym(synonym);
             }
         }
         public HashSet<string> Categories { get { return this.categories; } }
@@ -532,12 +530,11 @@ namespace ProteomicsTools.TransferObjects.SearchEngine.Modification
         public bool Active { get { return active; } set { active = value; } }
 
         /// <summary>
-        /// This also overwrites the cached canonicalKey, so CanonicalKey afterwards returns this
-        /// shorter form without sites.
+        /// The key without sites; the cached CanonicalKey is left as it is.
         /// </summary>
         public string getCanonicalKeyWithoutSite()
         {
-            return this.canonicalKey = this.TotalChemicalFormulaString + "|" + this.PositionType;
+            return this.TotalChemicalFormulaString + "|" + this.PositionType;
         }
 
         public string CanonicalKey

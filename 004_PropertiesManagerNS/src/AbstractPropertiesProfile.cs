@@ -201,11 +201,11 @@ namespace PropertiesManagerNS
             }
         }
         /// <summary>
-        /// Returns false and deletes nothing when the profile is read-only.
+        /// Returns false and deletes nothing when the profile is read-only or has no file.
         /// </summary>
         public bool remove()
         {
-            if (editable.get())
+            if (editable.get() && fileDestination != null)
             {
                 File.Delete(fileDestination);
                 return true;
@@ -217,7 +217,7 @@ namespace PropertiesManagerNS
         {
             // The editable flag is switched with tmpSet only around the write, below Advanced,
             // and then put back, also when the write fails. Errors are only written to the
-            // console, so callers get no failure signal.
+            // console; a failed write leaves Changed set.
             bool edit = editable.get();
             try
             {
@@ -258,7 +258,8 @@ namespace PropertiesManagerNS
             try
             {
                 // A read-only profile is written only under Advanced. Otherwise the call does
-                // nothing. Without a loaded file it writes to defaultDestination.
+                // nothing. Without a loaded file it writes to defaultDestination. A failed write
+                // is printed and leaves Changed set.
                 if(editable.get() || softwareVersion == SoftwareVersionType.Advanced)
                 { 
                     string schemaDest = fileDestination != null ? fileDestination : defaultDestination();

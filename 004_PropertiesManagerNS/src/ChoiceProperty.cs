@@ -153,8 +153,8 @@ namespace PropertiesManagerNS
         internal static List<object> compileChoicesString(string cString)
         {
             cString = findChoices(cString);
-            // Strips the outer braces: "{AB}" becomes "AB".
-            cString = cString.Substring(1, cString.Length - 2);
+            // Strips the outer braces: "{AB}" becomes "AB". Unbalanced braces give null.
+            cString = cString?.Substring(1, cString.Length - 2);
             int i = 0;
             List<object> cset = new List<object>();
             if (cString == null)

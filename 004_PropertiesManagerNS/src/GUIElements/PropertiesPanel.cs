@@ -19,10 +19,9 @@ namespace PropertiesManagerNS.GUIElements
     {
         private SoftwareVersionType softwareVersion = SoftwareVersionType.UNKNOWN;
         /// <summary>
-        /// Static, so every panel shares one tooltip; ClearItems on any panel removes the tooltips
-        /// of all of them.
+        /// One per panel, so ClearItems removes only this panel's tooltips.
         /// </summary>
-        private static ToolTip tip = new TooltipTemplate(null); 
+        private ToolTip tip = new TooltipTemplate(null); 
 
         private RadScrollablePanel scrollPanel = new RadScrollablePanel();
         private SplitContainerTemplate splitContainer = new SplitContainerTemplate(Orientation.Vertical, 3, System.Drawing.Color.White);
@@ -185,11 +184,16 @@ namespace PropertiesManagerNS.GUIElements
             foreach (AbstractPropertyItem c in replacedItems)
                 c.Dispose();
             replacedItems.Clear();
+            // The filler label of the last build is the panel's own.
+            foreach (Label filler in scrollPanel.Controls.OfType<Label>().ToList())
+                filler.Dispose();
             scrollPanel.Controls.Clear();
             tip.RemoveAll();
-            // Only the left-column labels are disposed here. The right-column controls come from
-            // the items, so they are released when the items are disposed.
+            // The left-column labels, and the right-column labels shown in place of an item's
+            // control, are disposed here. The items' own controls are released with the items.
             foreach (Control c in left.Controls.Cast<Control>().ToList())
+                c.Dispose();
+            foreach (Control c in right.Controls.Cast<Control>().Where(c => !uiElementsThatNeedDisposal.Any(i => i.getControlElement() == c)).ToList())
                 c.Dispose();
             left.Controls.Clear();
             right.Controls.Clear();
@@ -207,14 +211,17 @@ namespace PropertiesManagerNS.GUIElements
         }
 
         /// <summary>
-        /// Hides rather than overrides Control.Dispose, so this cleanup runs only when the call is
-        /// made through a PropertiesPanel reference.
+        /// Runs with every disposal, also when the hosting form disposes its controls.
         /// </summary>
-        public new void Dispose()
+        protected override void Dispose(bool disposing)
         {
-            PropertyItemCreating = null;
-            ClearItems(false);
-            base.Dispose();
+            if (disposing)
+            {
+                PropertyItemCreating = null;
+                ClearItems(false);
+                tip.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         private void OnPropertyItemCreating(PropertyCreatingEventArgs args)

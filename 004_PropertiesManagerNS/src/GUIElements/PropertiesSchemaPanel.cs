@@ -180,39 +180,40 @@ namespace PropertiesManagerNS.GUIElements
 
         private void importSchemaLink_Click(object sender, EventArgs e)
         {
-            OpenFileDialog dlg = SmartFileDialog.getOpenFileDialog("ImportSettingsSchema");
-            dlg.Filter = "Settings Schema (*.prop)|*.prop";
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog dlg = SmartFileDialog.getOpenFileDialog("ImportSettingsSchema"))
             {
-                string folder = profile.getSchemasDir();
-                FileInfo fInfo = new FileInfo(dlg.FileName);
-
-                // The imported file keeps its own file name inside the schemas folder. A schema
-                // with the same file name is overwritten only after the user confirms.
-                string file = folder + "/" + fInfo.Name;
-
-                DialogResult dlgResult = DialogResult.Yes;
-
-                if (File.Exists(file))
+                dlg.Filter = "Settings Schema (*.prop)|*.prop";
+                if (dlg.ShowDialog() == DialogResult.OK)
                 {
-                    dlgResult = RadMessageBox.Show(this, "A schema with this name already exists.\nDo you want to overwrite the existing schema?", "Schema already exists", MessageBoxButtons.YesNo, RadMessageIcon.Info);
-                }
+                    string folder = profile.getSchemasDir();
+                    FileInfo fInfo = new FileInfo(dlg.FileName);
 
-                if (dlgResult == DialogResult.Yes)
-                {
-                    // A file picked from the schemas folder itself is already in place.
-                    if (Path.GetFullPath(dlg.FileName) != Path.GetFullPath(file))
-                        File.Copy(dlg.FileName, folder + "/" + fInfo.Name, true);
-                    SchemaNode sn = new SchemaNode(AbstractPropertiesProfile.load(folder + "/" + fInfo.Name));
-                    removeSchemaNode(sn.AnalysisProfile.getSchemaName());
-                    fileList.Nodes.Add(sn);
-                    // The list is re-sorted after an import. This can move the default schema off
-                    // the top slot that buildFileList gave it.
-                    fileList.Sort();
-                    fileList.SelectedNode = sn;
+                    // The imported file keeps its own file name inside the schemas folder. A schema
+                    // with the same file name is overwritten only after the user confirms.
+                    string file = folder + "/" + fInfo.Name;
+
+                    DialogResult dlgResult = DialogResult.Yes;
+
+                    if (File.Exists(file))
+                    {
+                        dlgResult = RadMessageBox.Show(this, "A schema with this name already exists.\nDo you want to overwrite the existing schema?", "Schema already exists", MessageBoxButtons.YesNo, RadMessageIcon.Info);
+                    }
+
+                    if (dlgResult == DialogResult.Yes)
+                    {
+                        // A file picked from the schemas folder itself is already in place.
+                        if (Path.GetFullPath(dlg.FileName) != Path.GetFullPath(file))
+                            File.Copy(dlg.FileName, folder + "/" + fInfo.Name, true);
+                        SchemaNode sn = new SchemaNode(AbstractPropertiesProfile.load(folder + "/" + fInfo.Name));
+                        removeSchemaNode(sn.AnalysisProfile.getSchemaName());
+                        fileList.Nodes.Add(sn);
+                        // The list is re-sorted after an import. This can move the default schema off
+                        // the top slot that buildFileList gave it.
+                        fileList.Sort();
+                        fileList.SelectedNode = sn;
+                    }
                 }
             }
-            dlg.Dispose();
         }
 
         private void FileList_SelectedNodeChanging(object sender, RadTreeViewCancelEventArgs e)
@@ -332,6 +333,7 @@ namespace PropertiesManagerNS.GUIElements
         private FlowLayoutPanel buttonPanel = new FlowLayoutPanel();
         private RadTreeView fileList = new RadTreeView();
         private RadTextBox input = new RadTextBox();
+        private RadPanel inputPanel;
 
         public void initButtonPanel()
         {
@@ -349,7 +351,8 @@ namespace PropertiesManagerNS.GUIElements
         private void saveLink_Click(object sender, EventArgs e)
         {
             profile.save();
-            saveLink.Enabled = false;
+            // Still on when the write failed.
+            saveLink.Enabled = profile.Changed;
         }
 
         /// <summary>
@@ -360,7 +363,14 @@ namespace PropertiesManagerNS.GUIElements
         {
             buttonPanel.Controls.Clear();
             buttonPanel.Controls.Add(saveAsLink);
-            RadPanel inputPanel = buildInputBoxPanel();
+            // The name panel of the last Save As is gone from the list by now; its box, input, is
+            // reused.
+            if (inputPanel != null)
+            {
+                inputPanel.Controls.Remove(input);
+                inputPanel.Dispose();
+            }
+            inputPanel = buildInputBoxPanel();
             inputPanel.Width = buttonPanel.Width - 5;
             buttonPanel.Controls.Add(inputPanel);
             buttonPanel.Controls.Add(removeSchemaLink);
@@ -594,11 +604,11 @@ namespace PropertiesManagerNS.GUIElements
             AbstractPropertiesProfile currentProfile = profile;
 
             // The name typed by the user becomes the file name, for example "Test" gives
-            // <schemasDir>/Test.prop. The check below refuses only the exact built-in default
-            // name, and the comparison is case-sensitive.
+            // <schemasDir>/Test.prop. The check below refuses the built-in default name in any
+            // letter case, as a case-insensitive file system would overwrite it.
             string path = currentProfile.getSchemasDir() + "/" + input.Text + ".prop";
 
-            if (!path.EndsWith("/" + DEFAULT_SCHEMA_NAME + ".prop"))
+            if (!path.EndsWith("/" + DEFAULT_SCHEMA_NAME + ".prop", StringComparison.OrdinalIgnoreCase))
             {
                 bool createProfile = true;
                 if (File.Exists(path))

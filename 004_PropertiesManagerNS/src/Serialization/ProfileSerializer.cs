@@ -202,17 +202,26 @@ namespace PropertiesManagerNS.Serialization
             // Any parse error gives null instead of throwing.
             return null;
         }
+        /// <summary>
+        /// A failed write is printed and passed on, so the caller does not take the profile for
+        /// saved. The file is closed either way.
+        /// </summary>
         public static void serializeProfile(AbstractPropertiesProfile profile, string destination)
         {
+            CryptoWriter w = null;
             try
             {
                 byte[] key = getKey(SEED1);
                 byte[] vector = getVector(SEED2);
-                CryptoWriter w = new CryptoWriter(key, vector, destination);
+                w = new CryptoWriter(key, vector, destination);
                 w.WriteLine(serialize(profile));
-                w.Close();
             }
-            catch (Exception e) { Console.WriteLine(e); }
+            catch (Exception e) { Console.WriteLine(e); throw; }
+            finally
+            {
+                if (w != null)
+                    w.Close();
+            }
         }
         public static AbstractPropertiesProfile deserializeProfileFromString(string serialized)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using GuiTemplates;
 
 namespace ChartLib.Coloring
 {
@@ -59,7 +60,7 @@ namespace ChartLib.Coloring
     {
         private static readonly Color[] PALETTE =
         {
-            Color.FromArgb(31, 73, 125), Color.FromArgb(193, 2, 43), Color.FromArgb(0, 150, 160), Color.FromArgb(255, 193, 37),
+            ColorRampGenerator.METALIC_BLUE, TemplateColors.TELVOTRO_RED, TemplateColors.TELVOTRO_TURQOISE, Color.FromArgb(255, 193, 37),
             Color.FromArgb(69, 139, 0), Color.FromArgb(128, 0, 128), Color.FromArgb(255, 127, 14), Color.FromArgb(127, 127, 127)
         };
 

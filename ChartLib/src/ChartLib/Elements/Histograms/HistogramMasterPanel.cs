@@ -220,8 +220,8 @@ namespace ChartLib.Elements.Histograms
 
     private void HistogramMasterPanel_HandleCreated(object sender, System.EventArgs e)
     {
-      Task Task1 = Task.Factory.StartNew(new Action(this.reportWorker_DoWork), TaskCreationOptions.AttachedToParent);
-      Task1.ContinueWith(reportWorker_Failed, TaskContinuationOptions.OnlyOnFaulted);
+      Task task = Task.Factory.StartNew(new Action(this.reportWorker_DoWork), TaskCreationOptions.AttachedToParent);
+      task.ContinueWith(reportWorker_Failed, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     // A load that throws replaces the loading animation with its error.
@@ -284,22 +284,19 @@ namespace ChartLib.Elements.Histograms
       List<object> current = new List<object> ();
       grouped.Add (current);
 
-      int js = 5000;
+      int bucketSize = 5000;
 
       // Entries are split into buckets of 5000 so BucketProcessing fires once per bucket, e.g.
       // 12001 entries give buckets of 5000, 5000 and 2001.
       foreach (object o in dataEntries)
       {
-        if (current.Count >= js)
+        if (current.Count >= bucketSize)
         {
           current = new List<object> ();
           grouped.Add (current);
         }
         current.Add (o);
       }
-
-      var firstElement = dataEntries.First ();
-      var type = firstElement.GetType ();
 
       foreach (var bucket in grouped)
       {
@@ -629,7 +626,7 @@ namespace ChartLib.Elements.Histograms
           if (panel is HistogramPanel)
           {
             // constant 1:1 aspect ratio, anything else is just a stretch.
-            ((Control)(HistogramPanel)panel).Size = new Size(400, 400);
+            ((HistogramPanel)panel).Size = new Size(400, 400);
             ((HistogramPanel)panel).resetAxis ();
           }
           builder.add(panel.getGraphPane());

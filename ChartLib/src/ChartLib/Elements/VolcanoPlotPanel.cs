@@ -38,9 +38,9 @@ namespace ChartLib.Elements
         /// Half-width of the fold-change band; points with |log2 ratio| inside it are never
         /// candidates.
         /// </summary>
-        private double log2RatioThreshold = 1.5;
+        private double log2RatioThreshold = LOG2RATIO_FACTORYSETTING;
 
-        private double pValueThreshold = 0.01;
+        private double pValueThreshold = PVALUE_FACTORYSETTING;
         /// <summary>
         /// Overlay used to drag a threshold; it is shown only while an adjustment is in progress,
         /// and hover detection is suppressed while it is visible.
@@ -56,7 +56,7 @@ namespace ChartLib.Elements
         public SlimEventHandler FilterChanged = new SlimEventHandler();
 
         /// <summary>
-        /// Creates a new VolcabPlotPanel using thresholds from the settings
+        /// Creates a new VolcanoPlotPanel using thresholds from the settings
         /// </summary>
         public VolcanoPlotPanel()
             : this(Properties.Settings.Default.VolcanoFoldChange, Properties.Settings.Default.VolcanoPValue)
@@ -70,7 +70,7 @@ namespace ChartLib.Elements
             this.annotateCandidates.Checked = annotateCandidates;
             selectionPanel.Visible = false;
             selectionPanel.Dock = DockStyle.Fill;
-            graphControl.MouseMove += LineChartPanel_MouseMove;
+            graphControl.MouseMove += VolcanoPlotPanel_MouseMove;
             resetThresholdsItem.Click += resetThresholdsItem_Click;
             this.annotateCandidates.Click += AnnotateCandidates_Click;
 
@@ -102,7 +102,7 @@ namespace ChartLib.Elements
         /// </summary>
         public void clear()
         {
-            graphControl.MouseMove -= LineChartPanel_MouseMove;
+            graphControl.MouseMove -= VolcanoPlotPanel_MouseMove;
             resetThresholdsItem.Click -= resetThresholdsItem_Click;
             selectionPanel.SelectionChanged -= selectionPanel_SelectionChanged;
             Resize -= VolcanoPlotPanel_Resize;
@@ -143,43 +143,43 @@ namespace ChartLib.Elements
             this.log2Ratios = log2Ratios;
             this.pValues = pValues;
             this.labels = labels;
-            List<double> otherList = new List<double>();
-            List<double> logifoldTimesPList = new List<double>();
+            List<double> otherLog2Ratios = new List<double>();
+            List<double> otherPValues = new List<double>();
             List<double> candidateslog2Ratios = new List<double>();
             List<double> candidatesPValues = new List<double>();
             graphPane.CurveList.Clear();
             graphPane.GraphObjList.Clear();
 
-            bool annotateCanidates = false;
+            bool hasLabels = false;
             if (labels != null && labels.Length == log2Ratios.Length)
             {
-                annotateCanidates = true;
+                hasLabels = true;
             }
 
             List<string> otherLabelList = new List<string>();
             List<string> candidateLabelList = new List<string>();
             for (int i = 0; i < log2Ratios.Length; i++)
             {
-                double logifold = log2Ratios[i];
+                double log2Ratio = log2Ratios[i];
                 // A p-value of 0 gives +infinity here, and a negative one gives NaN.
                 double logpvalue = -Math.Log10(pValues[i]);
                 // A point is a candidate only if it lies outside the fold-change band and is at or
                 // below the p-value threshold. For example, with 1.5 and 0.01, ratio 2.0 with p
                 // 0.005 is a candidate, but ratio 2.0 with p 0.02 is not.
-                if (logifold.between(-log2RatioThreshold, log2RatioThreshold) || pValues[i] > pValueThreshold)
+                if (log2Ratio.between(-log2RatioThreshold, log2RatioThreshold) || pValues[i] > pValueThreshold)
                 {
-                    otherList.Add(logifold);
-                    logifoldTimesPList.Add(logpvalue);
-                    if (annotateCanidates)
+                    otherLog2Ratios.Add(log2Ratio);
+                    otherPValues.Add(logpvalue);
+                    if (hasLabels)
                     {
                         otherLabelList.Add(labels[i]);
                     }
                 }
                 else
                 {
-                    candidateslog2Ratios.Add(logifold);
+                    candidateslog2Ratios.Add(log2Ratio);
                     candidatesPValues.Add(logpvalue);
-                    if (annotateCanidates)
+                    if (hasLabels)
                     {
                         candidateLabelList.Add(labels[i]);
                     }
@@ -187,7 +187,7 @@ namespace ChartLib.Elements
             }
 
             // Labels are drawn only when labels were usable and the menu option is checked.
-            for (int i = 0; i < candidateslog2Ratios.Count && annotateCanidates && annotateCandidates.Checked; i++)
+            for (int i = 0; i < candidateslog2Ratios.Count && hasLabels && annotateCandidates.Checked; i++)
             {
                 addTextItem("  " + candidateLabelList[i], candidateslog2Ratios[i], candidatesPValues[i],
                     CoordType.AxisXYScale, Color.Black, 9, false, AlignH.Left, AlignV.Center);
@@ -201,8 +201,8 @@ namespace ChartLib.Elements
             candidates = graphPane.AddCurve("Candidates", candidateslog2Ratios.ToArray(),
                 candidatesPValues.ToArray(), Color.FromArgb(150, TemplateColors.TELVOTRO_RED), SymbolType.Circle);
 
-            other = graphPane.AddCurve("Non-Candidates", otherList.ToArray(),
-                logifoldTimesPList.ToArray(), Color.FromArgb(100, Color.Gray), SymbolType.Circle);
+            other = graphPane.AddCurve("Non-Candidates", otherLog2Ratios.ToArray(),
+                otherPValues.ToArray(), Color.FromArgb(100, Color.Gray), SymbolType.Circle);
 
             candidates.Line.IsVisible = false;
             other.Line.IsVisible = false;
@@ -248,7 +248,7 @@ namespace ChartLib.Elements
         /// Hovering with no button pressed within 7 pixels of a threshold line opens the drag
         /// overlay on that line.
         /// </summary>
-        private void LineChartPanel_MouseMove(object sender, MouseEventArgs e)
+        private void VolcanoPlotPanel_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.None)
             {

@@ -484,7 +484,7 @@ namespace ChartLib.Elements
         #endregion
 
         /// <summary>
-        /// Causes GraphPane to Refresh Axes! MAKE SURE TO CALL base.OnResize!!l
+        /// Causes GraphPane to Refresh Axes! MAKE SURE TO CALL base.OnResize!!
         /// </summary>
         /// <param name="e"></param>
         protected override void OnResize(EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using GuiTemplates;
 
 namespace ChartLib.Elements
 {
@@ -124,7 +125,7 @@ namespace ChartLib.Elements
         {
             if (background != null)
                 e.Graphics.DrawImage(background, 0, 0);
-            using (Pen pen = new Pen(Color.FromArgb(193, 2, 43), 2) { DashStyle = DashStyle.Dash })
+            using (Pen pen = new Pen(TemplateColors.TELVOTRO_RED, 2) { DashStyle = DashStyle.Dash })
             {
                 if (mode == AdjustmentMode.X_Axis)
                 {

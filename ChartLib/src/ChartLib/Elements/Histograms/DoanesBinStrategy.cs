@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using TELVOTROStatistics;
 
 namespace ChartLib.Elements.Histograms
@@ -12,7 +11,7 @@ namespace ChartLib.Elements.Histograms
     {
         public override int getAppropriateBinNr(double[] allData)
         {
-            double skew = new ExtendedNormalDistribution(allData.ToArray()).getSkewness();
+            double skew = new ExtendedNormalDistribution(allData).getSkewness();
             double n = allData.Length;
             double sg1 = getSG1(n);
             return (int)Math.Round(Math.Log(n, 2) + 1 + Math.Log(1 + Math.Abs(skew) / sg1, 2));

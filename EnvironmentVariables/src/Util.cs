@@ -102,8 +102,7 @@ namespace EnvironmentVariables
         }
         public static string getSystemListSeperator()
         {
-            string seperator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-            return seperator;
+            return CultureInfo.CurrentCulture.TextInfo.ListSeparator;
         }
 
 
@@ -479,30 +478,30 @@ namespace EnvironmentVariables
             // is not empty.
             int n = data[0].Length;
 
-            List<SortEntry> es = new List<SortEntry>();
+            List<SortEntry> entries = new List<SortEntry>();
 
             for (int i = 0; i < data[0].Length; i++)
             {
-                IComparable[] pp = new IComparable[data.Length];
+                IComparable[] row = new IComparable[data.Length];
 
                 for (int ix = 0; ix < data.Length; ix++)
                 {
                     if (data[ix].Length != n)
                         throw new ArgumentException("All submitted arrays must be of equal length");
-                    pp[ix] = data[ix][i];
+                    row[ix] = data[ix][i];
                 }
 
 
-                es.Add(new SortEntry(pp));
+                entries.Add(new SortEntry(row));
             }
 
             // List.Sort is not stable, so entries with equal keys may end up in any order relative
             // to each other.
-            es.Sort();
+            entries.Sort();
 
 
             int h = 0;
-            foreach (SortEntry entry in es)
+            foreach (SortEntry entry in entries)
             {
                 for (int g = 0; g < entry.Data.Length; g++)
                 {
@@ -853,7 +852,7 @@ namespace EnvironmentVariables
             var sys = getSystemDecimalPointSign();
             if (s != sys)
             {
-                v = v.Replace(getDecimalPointSign(v), getSystemDecimalPointSign());
+                v = v.Replace(s, sys);
 
             }
             return double.Parse(v);
@@ -870,7 +869,7 @@ namespace EnvironmentVariables
                 // Besides "true" and "false", only the integers 0 and 1 are accepted.
                 if (int.TryParse(v, out i) && i >= 0 && i <= 1)
                 {
-                    b = i == 1 ? true : false;
+                    b = i == 1;
                 }
                 else
                 {
@@ -897,7 +896,7 @@ namespace EnvironmentVariables
 
             if (s != sys)
             {
-                v = v.Replace(getDecimalPointSign(v), getSystemDecimalPointSign());
+                v = v.Replace(s, sys);
 
             }
             return double.TryParse(v, out result);
@@ -916,7 +915,7 @@ namespace EnvironmentVariables
 
             if (s != sys)
             {
-                v = v.Replace(getDecimalPointSign(v), getSystemDecimalPointSign());
+                v = v.Replace(s, sys);
 
             }
             return float.TryParse(v, out result);
@@ -931,9 +930,7 @@ namespace EnvironmentVariables
             for (int i = 0; i < input.Length; i++)
             {
                 // With minValue, values below it are raised to it after narrowing to float.
-                float p = minValue.HasValue ? (float)Math.Max((float)input[i], minValue.Value) : (float)input[i];
-
-                output[i] = p;
+                output[i] = minValue.HasValue ? Math.Max((float)input[i], minValue.Value) : (float)input[i];
             }
 
             return output;
@@ -1077,7 +1074,7 @@ namespace EnvironmentVariables
             var rawXML = stringWriter.ToString();
 
             stringWriter.Close();
-            return rawXML.ToString();
+            return rawXML;
 
         }
 
@@ -1243,7 +1240,7 @@ namespace EnvironmentVariables
             }
             else
             {
-                t1 = (ulong)~t1; // compliment of position numbers... ~t1 
+                t1 = ~t1; // compliment of position numbers... ~t1 
                 boolSet = boolSet & t1;   // unset the flag
             }
         }

@@ -8,7 +8,7 @@ using LicenseClass = LicenseNS.License;
 namespace LicenseExample
 {
     /// <summary>
-    /// Runs the licence jobs against the registration-service stand-in and prints each result.
+    /// Runs the licence calls against the registration-service stand-in and prints each result.
     /// Usage: LicenseExample.exe [serial key] [software id]. REG_SERVICE_ADDRESSES names the
     /// service; without it the stand-in's default address on 127.0.0.1:54942 is used.
     /// </summary>
@@ -26,30 +26,30 @@ namespace LicenseExample
             File.Delete(licenseFile);
 
             var license = new LicenseClass(softwareID, licenseFile, "1.0", true);
-            Console.WriteLine("a. checkLicense() without a file: " + license.checkLicense());
-            Console.WriteLine("b. checkLicense(true): " + license.checkLicense(true));
+            Console.WriteLine("checkLicense() without a file: " + license.checkLicense());
+            Console.WriteLine("checkLicense(true): " + license.checkLicense(true));
 
             string info;
             bool registered = license.register(serial, softwareID, out info);
-            Console.WriteLine("c. register(" + serial + "): " + registered + ", info " + (info ?? "null") + ", file written: " + File.Exists(licenseFile));
+            Console.WriteLine("register(" + serial + "): " + registered + ", info " + (info ?? "null") + ", file written: " + File.Exists(licenseFile));
 
             LicenseClass.CHECK_LICENSE_EXPIRATION = true;
-            Console.WriteLine("d. days left " + license.getDaysLeft() + "; TrialForm title: " + new TrialForm(softwareID).Text);
+            Console.WriteLine("days left " + license.getDaysLeft() + "; TrialForm title: " + new TrialForm(softwareID).Text);
 
-            Console.WriteLine("e. IsValidLicense(" + serial + "): " + license.IsValidLicense(serial) + ", licence key from file: " + (license.getLicenseKey() ?? "none"));
+            Console.WriteLine("IsValidLicense(" + serial + "): " + license.IsValidLicense(serial) + ", licence key from file: " + (license.getLicenseKey() ?? "none"));
 
             license.setExpirationDate(serial, softwareID, DateTime.Now.AddDays(LicenseClass.TOTAL_DAYS_OF_TRIAL).ToString("yyyy-MM-dd"));
             Thread.Sleep(3000);
-            Console.WriteLine("f. setExpirationDate sent to " + string.Join(" ", Util.getAvailableRegServiceIPS()) + " (the stand-in logs it)");
+            Console.WriteLine("setExpirationDate sent to " + string.Join(" ", Util.getAvailableRegServiceIPS()) + " (the stand-in logs it)");
 
             string request = Path.Combine(folder, "activation.req");
             LicenseClass.createRegistrationFile(serial, softwareID, request);
-            Console.WriteLine("g. createRegistrationFile: " + File.Exists(request) + ", judged as licence: " + license.checkLicenseFile(request, out info));
+            Console.WriteLine("createRegistrationFile: " + File.Exists(request) + ", judged as licence: " + license.checkLicenseFile(request, out info));
 
-            Console.WriteLine("h. precheckKey(" + serial + "): " + LicenseClass.precheckKey(serial) + ", precheckKey(\"AB-12\"): " + LicenseClass.precheckKey("AB-12"));
+            Console.WriteLine("precheckKey(" + serial + "): " + LicenseClass.precheckKey(serial) + ", precheckKey(\"AB-12\"): " + LicenseClass.precheckKey("AB-12"));
 
             LicenseClass.DynamicTrialDuration(serial);
-            Console.WriteLine("i. DynamicTrialDuration(" + serial + "): TOTAL_DAYS_OF_TRIAL = " + LicenseClass.TOTAL_DAYS_OF_TRIAL);
+            Console.WriteLine("DynamicTrialDuration(" + serial + "): TOTAL_DAYS_OF_TRIAL = " + LicenseClass.TOTAL_DAYS_OF_TRIAL);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace PropertiesManagerNS
                 SoftwareVersionType parsedVersion = parseVersion(p[3]);
 
                 // Numbers go through Util.SafeParse rather than double.Parse.
-                return new DoubleProperty(Util.SafeParse(p[0]), p[1], (string.IsNullOrEmpty(p[2])) ? null : p[2], parsedVersion, ((string.IsNullOrEmpty(p[4])) ? new double?() : new double?(Util.SafeParse(p[4]))), ((string.IsNullOrEmpty(p[5])) ? new double?() : new double?(Util.SafeParse(p[5]))));
+                return new DoubleProperty(Util.SafeParse(p[0]), p[1], (string.IsNullOrEmpty(p[2])) ? null : p[2], parsedVersion, (string.IsNullOrEmpty(p[4]) ? (double?)null : Util.SafeParse(p[4])), (string.IsNullOrEmpty(p[5]) ? (double?)null : Util.SafeParse(p[5])));
             }
             catch (Exception)
             {

@@ -71,19 +71,19 @@ namespace PropertiesManagerNS.PropertyItems
 
         void parsingRuleEditor_Click(object sender, EventArgs e)
         {
-            using (ParsingRuleEditorForm parsingRuleEditrWindow = new ParsingRuleEditorForm(getAllKeywords(), null, prop.AllowCustomToken))
+            using (ParsingRuleEditorForm parsingRuleEditorWindow = new ParsingRuleEditorForm(getAllKeywords(), null, prop.AllowCustomToken))
             {
-                parsingRuleEditrWindow.Icon = parsingRuleEditor.FindForm().Icon;
-                parsingRuleEditrWindow.Text = "Parsing Rule Editor";
-                parsingRuleEditrWindow.ShowInTaskbar = false;
+                parsingRuleEditorWindow.Icon = parsingRuleEditor.FindForm().Icon;
+                parsingRuleEditorWindow.Text = "Parsing Rule Editor";
+                parsingRuleEditorWindow.ShowInTaskbar = false;
                 // The dialog starts from the shown text, and the box is refreshed from the property
                 // after set, so it shows whatever the property accepted.
-                parsingRuleEditrWindow.ParsingRuleString = parsingRuleEditor.Text;
-                parsingRuleEditrWindow.StartPosition = FormStartPosition.CenterParent;
-                DialogResult result = parsingRuleEditrWindow.ShowDialog(parsingRuleEditor.FindForm());
+                parsingRuleEditorWindow.ParsingRuleString = parsingRuleEditor.Text;
+                parsingRuleEditorWindow.StartPosition = FormStartPosition.CenterParent;
+                DialogResult result = parsingRuleEditorWindow.ShowDialog(parsingRuleEditor.FindForm());
                 if (result == DialogResult.OK)
                 {
-                    prop.set(parsingRuleEditrWindow.ParsingRuleString);
+                    prop.set(parsingRuleEditorWindow.ParsingRuleString);
                     this.parsingRuleEditor.Text = prop.get().ToString();
                 }
             }

@@ -10,26 +10,26 @@ namespace PropertiesManagerNS.PropertyItems
     /// </summary>
     class LabelItem : AbstractPropertyItem, ISubCollectionAble
     {
-        private Label l;
-        private PropertiesCollection c;
+        private Label label;
+        private PropertiesCollection subCollection;
         private ObjectProperty prop;
         private bool _showSubCollections = true;
 
         public LabelItem(ObjectProperty o, PropertiesCollection parent, SoftwareVersionType softwareVersion, bool editable, bool showSubCollections, string sortingKey)
             : base(null, softwareVersion, editable, sortingKey)
         {
-            c = new PropertiesCollection(softwareVersion, "", "", editable);
-            l = new Label();
-            l.Text = "";
+            subCollection = new PropertiesCollection(softwareVersion, "", "", editable);
+            label = new Label();
+            label.Text = "";
             prop = o;
             _showSubCollections = showSubCollections;
-            c.ValueChanged += parent.subCollectionChanged;
-            PropertiesCollection.parse(o.get(), c);
+            subCollection.ValueChanged += parent.subCollectionChanged;
+            PropertiesCollection.parse(o.get(), subCollection);
         }
 
         public override Control getControlElement()
         {
-            return l;
+            return label;
         }
 
         /// <summary>
@@ -37,11 +37,11 @@ namespace PropertiesManagerNS.PropertyItems
         /// </summary>
         public override object get()
         {
-            return l.Text;
+            return label.Text;
         }
         public PropertiesCollection getChoice()
         {
-            return c;
+            return subCollection;
         }
 
 
@@ -65,11 +65,11 @@ namespace PropertiesManagerNS.PropertyItems
 
         public override void Dispose()
         {
-            // Once l is null, repeated calls do nothing.
-            if (l != null)
+            // Once label is null, repeated calls do nothing.
+            if (label != null)
             {
-                l.Dispose();
-                l = null;
+                label.Dispose();
+                label = null;
                 prop.clearEventHandler();
             }
         }

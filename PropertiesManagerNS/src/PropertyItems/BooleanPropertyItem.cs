@@ -22,8 +22,8 @@ namespace PropertiesManagerNS.PropertyItems
 
         private CheckBox checkBox = new CheckBox();
 
-        public BooleanPropertyItem(ref BoolProperty value, PropertiesCollection parent, SoftwareVersionType softwareVerion, bool editable, string sortingKey)
-            : base(value.getDescription(),softwareVerion, editable,sortingKey)
+        public BooleanPropertyItem(ref BoolProperty value, PropertiesCollection parent, SoftwareVersionType softwareVersion, bool editable, string sortingKey)
+            : base(value.getDescription(),softwareVersion, editable,sortingKey)
         {
             this.prop = value;
             this.checkBox.Checked = value.get();

@@ -203,8 +203,8 @@ namespace PropertiesManagerNS.GUIElements
                     {
                         // A file picked from the schemas folder itself is already in place.
                         if (Path.GetFullPath(dlg.FileName) != Path.GetFullPath(file))
-                            File.Copy(dlg.FileName, folder + "/" + fInfo.Name, true);
-                        SchemaNode sn = new SchemaNode(AbstractPropertiesProfile.load(folder + "/" + fInfo.Name));
+                            File.Copy(dlg.FileName, file, true);
+                        SchemaNode sn = new SchemaNode(AbstractPropertiesProfile.load(file));
                         removeSchemaNode(sn.AnalysisProfile.getSchemaName());
                         fileList.Nodes.Add(sn);
                         // The list is re-sorted after an import. This can move the default schema off
@@ -421,7 +421,7 @@ namespace PropertiesManagerNS.GUIElements
         {
             // If several names match ignoring case, the last one wins. If none match, the
             // selection stays as it is.
-            SchemaNode foundNode = null; ;
+            SchemaNode foundNode = null;
 
             foreach (SchemaNode n in fileList.Nodes)
             {
@@ -568,9 +568,9 @@ namespace PropertiesManagerNS.GUIElements
             input.KeyDown -= input_KeyDown;
             input.KeyDown += new KeyEventHandler(input_KeyDown);
 
-            BorderlessPanel dPanel = new BorderlessPanel();
-            dPanel.Dock = DockStyle.Bottom;
-            dPanel.Height = 20;
+            BorderlessPanel linkPanel = new BorderlessPanel();
+            linkPanel.Dock = DockStyle.Bottom;
+            linkPanel.Height = 20;
 
             okLink.Dock = DockStyle.Right;
             okLink.AutoSize = false;
@@ -579,11 +579,11 @@ namespace PropertiesManagerNS.GUIElements
             cancelLink.TextAlign = ContentAlignment.MiddleLeft;
             cancelLink.Dock = DockStyle.Left;
 
-            dPanel.Controls.Add(okLink);
-            dPanel.Controls.Add(cancelLink);
+            linkPanel.Controls.Add(okLink);
+            linkPanel.Controls.Add(cancelLink);
 
             panel.Controls.Add(input);
-            panel.Controls.Add(dPanel);
+            panel.Controls.Add(linkPanel);
             return panel;
         }
 
@@ -625,14 +625,14 @@ namespace PropertiesManagerNS.GUIElements
                     currentProfile = AbstractPropertiesProfile.load(path);
 
                     //Node.IsDefault is set to false by default. No additional check required.
-                    SchemaNode foundNode = new SchemaNode(currentProfile);
+                    SchemaNode newNode = new SchemaNode(currentProfile);
                     removeSchemaNode(currentProfile.getSchemaName());
-                    fileList.Nodes.Add(foundNode);
+                    fileList.Nodes.Add(newNode);
                     fileList.Sort();
 
-                    if (foundNode != null)
+                    if (newNode != null)
                     {
-                        fileList.SelectedNode = foundNode;
+                        fileList.SelectedNode = newNode;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace PropertiesManagerNS
 
                 // Empty min or max fields become no limit; the sorting key is not stored, so it is
                 // lost on reload.
-                return new IntProperty(int.Parse(p[0]), p[1], (string.IsNullOrEmpty(p[2])) ? null : p[2], parsedVersion, ((string.IsNullOrEmpty(p[4])) ? new int?() : new int?(int.Parse(p[4]))), ((string.IsNullOrEmpty(p[5])) ? new int?() : new int?(int.Parse(p[5]))));
+                return new IntProperty(int.Parse(p[0]), p[1], (string.IsNullOrEmpty(p[2])) ? null : p[2], parsedVersion, (string.IsNullOrEmpty(p[4]) ? (int?)null : int.Parse(p[4])), (string.IsNullOrEmpty(p[5]) ? (int?)null : int.Parse(p[5])));
             }
             catch (Exception)
             {

@@ -16,14 +16,14 @@ namespace PropertiesManagerNS
             AbstractPropertiesProfile p = new DefaultProfile();
             // A profile read from text.txt in the working directory replaces the built-in default.
             // The default is used only when deserializing returns null.
-            var t = ProfileSerializer.deserializeProfile("text.txt");
-            if (t != null)
-                p = t;
+            var loadedProfile = ProfileSerializer.deserializeProfile("text.txt");
+            if (loadedProfile != null)
+                p = loadedProfile;
             // The panel is given this single profile and shows it for the Academic version.
-            var b = new PropertiesProfilePanel(new AbstractPropertiesProfile[] { p }, SoftwareVersionType.Academic);
+            var panel = new PropertiesProfilePanel(new AbstractPropertiesProfile[] { p }, SoftwareVersionType.Academic);
 
-            b.Dock = DockStyle.Fill;
-            Controls.Add(b);
+            panel.Dock = DockStyle.Fill;
+            Controls.Add(panel);
         }
 
         #region Designer
@@ -124,15 +124,15 @@ namespace PropertiesManagerNS
                 // Built here rather than in a field initializer because it needs the choice
                 // instances. NONE is both the initial value and part of the list, so the list
                 // order stays NONE, FILO, FIFO.
-                SelectionMethod sel = new NONE();
-                SelectionMethod sel1 = new FILO();
-                SelectionMethod sel2 = new FIFO();
-                var set = new System.Collections.Generic.List<object>();
-                set.Add(sel);
-                set.Add(sel1);
-                set.Add(sel2);
+                SelectionMethod none = new NONE();
+                SelectionMethod filo = new FILO();
+                SelectionMethod fifo = new FIFO();
+                var choices = new System.Collections.Generic.List<object>();
+                choices.Add(none);
+                choices.Add(filo);
+                choices.Add(fifo);
 
-                selectionMethod = new ChoiceProperty(sel, "Selection Method", null, set.ToArray());
+                selectionMethod = new ChoiceProperty(none, "Selection Method", null, choices.ToArray());
             }
 
             protected override void init()

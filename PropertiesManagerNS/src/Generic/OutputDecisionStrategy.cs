@@ -77,7 +77,7 @@ namespace PropertiesManagerNS.Generic
 
             // Sorted so the choice does not depend on the input order. For example, with folders
             // D:\b and C:\a, C:\a is tried first.
-            string[] dirArray = dirs.OrderBy(x => x.ToString()).ToArray();
+            string[] dirArray = dirs.OrderBy(x => x).ToArray();
 
             string defaultDir = "";
             // Stops at the first folder that passes. An empty input gives an empty string.

@@ -199,7 +199,7 @@ namespace PropertiesManagerNS.PropertyItems
             return prop.get();
         }
 
-        public int countCoices()
+        public int countChoices()
         {
             return choiceProperties.Count;
         }

@@ -86,8 +86,8 @@ namespace PropertiesManagerNS.PropertyItems
             {
                 if (editable || SOFTWAREVERSION == SoftwareVersionType.Advanced)
                 {
-                    bool val = prop is FileProperty ? System.IO.File.Exists(sValue) : prop != null ? System.IO.Directory.Exists(sValue) : false;
-                    if ((!sValue.Contains("{") && !sValue.Contains("}")) && val)
+                    bool exists = prop is FileProperty ? System.IO.File.Exists(sValue) : System.IO.Directory.Exists(sValue);
+                    if ((!sValue.Contains("{") && !sValue.Contains("}")) && exists)
                     {
                         // The text box changes only if the property accepted the value.
                         if (prop.set(sValue))

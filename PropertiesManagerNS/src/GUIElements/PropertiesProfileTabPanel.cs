@@ -19,7 +19,7 @@ namespace PropertiesManagerNS.GUIElements
         /// <summary>
         /// Placeholder until the constructor sets the real version.
         /// </summary>
-        SoftwareVersionType softwareVersion = (SoftwareVersionType)(-1);
+        SoftwareVersionType softwareVersion = SoftwareVersionType.UNKNOWN;
         private SplitContainerTemplate splitContainer = new SplitContainerTemplate(Orientation.Vertical);
         private RadTreeView tree = new RadTreeView();
         private RadPanel propPanel = new RadPanel();
@@ -222,7 +222,6 @@ namespace PropertiesManagerNS.GUIElements
 
         private void tree_BeforeSelect(object sender, RadTreeViewCancelEventArgs e)
         {
-            var x = tree.SelectedNode;
         }
 
         private void tree_AfterSelect(object sender, RadTreeViewEventArgs e)
@@ -253,7 +252,7 @@ namespace PropertiesManagerNS.GUIElements
         }
 
         /// <summary>
-        /// Baut den BaumView neu auf
+        /// Rebuilds the tree view
         /// </summary>      
         public void rebuild()
         {

@@ -86,7 +86,7 @@ namespace PropertiesManagerNS
                 if (this.trueObject == null && p.trueObject != null ||
                     (this.trueObject != null && p.trueObject == null) ||
                         (this.trueObject != null && p.trueObject != null && !this.trueObject.GetType().Equals(p.trueObject.GetType())))
-                    this.trueObject = ((BoolProperty)newProp).trueObject;
+                    this.trueObject = p.trueObject;
             }
         }
     }

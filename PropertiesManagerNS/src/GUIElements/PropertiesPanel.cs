@@ -75,13 +75,13 @@ namespace PropertiesManagerNS.GUIElements
             borderPanel.Controls.Add(left);
 
             splitContainer.Orientation = Orientation.Vertical;
-            Telerik.WinControls.UI.SplitPanel p1 = new Telerik.WinControls.UI.SplitPanel();
-            Telerik.WinControls.UI.SplitPanel p2 = new Telerik.WinControls.UI.SplitPanel();
-            p1.Controls.Add(borderPanel);
-            p2.Controls.Add(right);
+            Telerik.WinControls.UI.SplitPanel leftPanel = new Telerik.WinControls.UI.SplitPanel();
+            Telerik.WinControls.UI.SplitPanel rightPanel = new Telerik.WinControls.UI.SplitPanel();
+            leftPanel.Controls.Add(borderPanel);
+            rightPanel.Controls.Add(right);
 
-            splitContainer.SplitPanels.Add(p1);
-            splitContainer.SplitPanels.Add(p2);
+            splitContainer.SplitPanels.Add(leftPanel);
+            splitContainer.SplitPanels.Add(rightPanel);
             splitContainer.Dock = DockStyle.Fill;
             
             scrollPanel.AutoScroll = true;
@@ -90,10 +90,10 @@ namespace PropertiesManagerNS.GUIElements
             scrollPanel.Controls.Add(splitContainer);
             this.Controls.Add(scrollPanel);
 
-            p1.SizeInfo.SizeMode = Telerik.WinControls.UI.Docking.SplitPanelSizeMode.Absolute;
-            p1.SizeInfo.AbsoluteSize = new System.Drawing.Size(240, 60);
-            p1.AutoScroll = true;
-            p2.AutoScroll = true;
+            leftPanel.SizeInfo.SizeMode = Telerik.WinControls.UI.Docking.SplitPanelSizeMode.Absolute;
+            leftPanel.SizeInfo.AbsoluteSize = new System.Drawing.Size(240, 60);
+            leftPanel.AutoScroll = true;
+            rightPanel.AutoScroll = true;
         }
 
         /// <summary>
@@ -150,8 +150,8 @@ namespace PropertiesManagerNS.GUIElements
             uiElementsThatNeedDisposal.AddRange(tmp);
 
             // workaround: a transparent label placed at the last row fills the white space beneath the properties
-            Label verticalNotFilling = new Label();
-            verticalNotFilling.BackColor = System.Drawing.Color.Transparent;
+            Label filler = new Label();
+            filler.BackColor = System.Drawing.Color.Transparent;
             // Re-added because ClearItems removed every control from the scroll panel.
             this.scrollPanel.Controls.Add(this.splitContainer);
 
@@ -163,10 +163,10 @@ namespace PropertiesManagerNS.GUIElements
             // positions. With no rows the label stays at the top.
             if (right.Controls.Count > 0)
             {
-                verticalNotFilling.Top = right.Controls[right.Controls.Count - 1].Top;
+                filler.Top = right.Controls[right.Controls.Count - 1].Top;
             }
 
-            this.scrollPanel.Controls.Add(verticalNotFilling);
+            this.scrollPanel.Controls.Add(filler);
             this.scrollPanel.PerformLayout();
             // Clamped because the content may now be shorter. For example, a saved value of 400
             // with a new Maximum of 250 gives 250.
@@ -262,7 +262,7 @@ namespace PropertiesManagerNS.GUIElements
                     // NAString from the handler replaces the item's own text when set.
                     additionalProperty.Text = string.IsNullOrEmpty(e.NAString) ? item.ToString() : e.NAString;
                 }
-                else { if(readonlyMode || !e.Enabled) { additionalProperty.Enabled = false; } }
+                else { additionalProperty.Enabled = false; }
             }
 
             additionalProperty.Dock = DockStyle.Top;            
@@ -311,12 +311,11 @@ namespace PropertiesManagerNS.GUIElements
                 subCollection = ((ISubCollectionAble)item).getChoice();
             if (subCollection != null)
             {
-                int subitemcount = 0;
                 List<AbstractPropertyItem> tmp = subCollection.buildUIObjectList(true);
                 // Registered for disposal even when the recursive calls hide some of these items.
                 uiElementsThatNeedDisposal.AddRange(tmp);
                 foreach (AbstractPropertyItem subProperty in tmp)
-                    subitemcount += addProperty(subProperty, level + 1) ? 1 : 0;
+                    addProperty(subProperty, level + 1);
             }
 
             return controlShown;

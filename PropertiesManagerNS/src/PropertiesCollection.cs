@@ -377,7 +377,7 @@ namespace PropertiesManagerNS
                 dispNode = (item.isVisible(SOFTWAREVERSION) ||
                             !(item is MultipleChoiceItem)) &&
                            (!(item is MultipleChoiceItem) ||
-                            ((MultipleChoiceItem)item).countCoices() > 1);
+                            ((MultipleChoiceItem)item).countChoices() > 1);
 
             }
             var itemName = item.getName();
@@ -442,7 +442,7 @@ namespace PropertiesManagerNS
                 showNodeName = (item.isVisible(SOFTWAREVERSION) ||
                             !(item is MultipleChoiceItem)) &&
                            (!(item is MultipleChoiceItem) ||
-                            ((MultipleChoiceItem)item).countCoices() > 1);
+                            ((MultipleChoiceItem)item).countChoices() > 1);
             }
             var s = item.getName() + ": " + item.ToString();
             b.Append(s);

@@ -27,17 +27,17 @@ namespace PropertiesManagerNS.PropertyItems
         { 
             if (prop != null)
             {
-                int lValue = -1;
+                int intValue = -1;
                 Form form = this.getControlElement().FindForm() ;
                 if (editable || SOFTWAREVERSION == SoftwareVersionType.REBORN)
                 {
                     // Text that does not fit in Int32, such as "3000000000", fails TryParse and is
                     // reported as not an integer.
-                    if (int.TryParse(sValue, out lValue))
+                    if (int.TryParse(sValue, out intValue))
                     {
                         // A missing bound is open; for min 1 and max 10, both 1 and 10 are
                         // accepted.
-                        if ((min.HasValue && lValue >= (int)min || !min.HasValue) && (max.HasValue && lValue <= (int)max || !max.HasValue))
+                        if ((min.HasValue && intValue >= (int)min || !min.HasValue) && (max.HasValue && intValue <= (int)max || !max.HasValue))
                         {
                             prop.set(Int32.Parse(sValue));
                         }

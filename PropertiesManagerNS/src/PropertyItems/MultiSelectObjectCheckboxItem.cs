@@ -119,7 +119,6 @@ namespace PropertiesManagerNS.PropertyItems
 
                 // The checked set is rebuilt from the whole list, not from the one item that
                 // changed.
-                Object[] choices = (object[])this.prop.get();
 
                 foreach (ListViewDataItem dataItem in this.selectionList.Items)
                 {
@@ -167,7 +166,7 @@ namespace PropertiesManagerNS.PropertyItems
             return prop.get();
         }
 
-        public int countCoices()
+        public int countChoices()
         {
             return selectionList.Items.Count;
         }

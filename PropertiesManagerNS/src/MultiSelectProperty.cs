@@ -71,7 +71,6 @@ namespace PropertiesManagerNS
             {
                 int index = findStart(line);
                 String temp = line.Substring(index + 1);
-                String tempIndex = line.Substring(0, index + 1);
 
                 String[] vp = temp.Split('¦');
                 SoftwareVersionType parsedVersion = parseVersion(vp[2]);
@@ -130,15 +129,15 @@ namespace PropertiesManagerNS
             {
                 int index = ChoiceProperty.findStart(line);
                 String temp = line.Substring(index + 1);
-                String tempIndex = line.Substring(0, index + 1);
+                String valuesBlock = line.Substring(0, index + 1);
 
                 String[] vp = temp.Split('¦');
                 SoftwareVersionType parsedVersion = parseVersion(vp[2]);
-                tempIndex = tempIndex.Replace("VALUES{", "");
+                valuesBlock = valuesBlock.Replace("VALUES{", "");
                 // Removes the closing brace and separator of the values block, leaving only the
                 // joined values.
-                tempIndex = tempIndex.Replace("}" + "¦", "");
-                string[] vs = (!string.IsNullOrEmpty(tempIndex)) ? tempIndex.Split('\u001B') : new string[0];
+                valuesBlock = valuesBlock.Replace("}" + "¦", "");
+                string[] vs = (!string.IsNullOrEmpty(valuesBlock)) ? valuesBlock.Split('\u001B') : new string[0];
 
                 String temp2 = line.Substring(line.LastIndexOf("CHOICES{"));
                 temp2 = temp2.Replace("CHOICES{", "");

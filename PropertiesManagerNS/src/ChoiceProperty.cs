@@ -47,7 +47,7 @@ namespace PropertiesManagerNS
 
         public override object getBaseObjectForSubPropertiesCollection()
         {
-            return get() as object;
+            return get();
         }
 
         /// <summary>
@@ -124,18 +124,18 @@ namespace PropertiesManagerNS
             {
                 // Expected layout, as written by ToString: value block, then '¦'-separated name,
                 // description and version, then CHOICES{...}. findStart returns the index of the
-                // separator after the value block, so po[0], po[1] and po[2] are name, description
+                // separator after the value block, so fields[0], fields[1] and fields[2] are name, description
                 // and version.
                 var start = findStart(line);
-                var po_s = line.Substring(start + 1);
-                var ch_s = line.Substring(0, start + 1);
-                var po = po_s.Split('¦');
-                var ver = parseVersion(po[2]);
+                var fieldsText = line.Substring(start + 1);
+                var valueText = line.Substring(0, start + 1);
+                var fields = fieldsText.Split('¦');
+                var parsedVersion = parseVersion(fields[2]);
                 var choices = compileChoicesString(line.Substring(line.LastIndexOf("CHOICES{")));
                 // An empty description is read back as null, matching the null that ToString
                 // writes as empty. ToString leaves the value out of the choice list, so the
                 // constructor adds it back in front unless an equal object is already in the list.
-                return new ChoiceProperty(Serialization.ProfileSerializer.deserialize(ch_s), po[0], String.IsNullOrEmpty(po[1]) ? null : po[1], choices.ToArray(), ver);
+                return new ChoiceProperty(Serialization.ProfileSerializer.deserialize(valueText), fields[0], String.IsNullOrEmpty(fields[1]) ? null : fields[1], choices.ToArray(), parsedVersion);
             }
             catch (Exception)
             {
@@ -260,16 +260,16 @@ namespace PropertiesManagerNS
                 List<object> addAsNew = new List<object>();
                 foreach (var o in mergedChoices)
                 {
-                    bool no = false;
+                    bool known = false;
                     foreach (var o2 in choices)
                     {
                         if (o.GetType().FullName.Equals(o2.GetType().FullName))
                         {
-                            no = true;
+                            known = true;
                             break;
                         }
                     }
-                    if (!no)
+                    if (!known)
                         addAsNew.Add(o);
                 }
                 // Example: current [NONE, FILO], new [NONE, FIFO]. FIFO is appended, FILO is
@@ -279,16 +279,16 @@ namespace PropertiesManagerNS
                 object defaultValue = null; List<object> removeChoices = new List<object>();
                 foreach (var o in choices)
                 {
-                    bool yes = true;
+                    bool gone = true;
                     foreach (var o2 in mergedChoices)
                     {
                         if (o2.GetType().FullName.Equals(o.GetType().FullName))
                         {
-                            yes = false;
+                            gone = false;
                             break;
                         }
                     }
-                    if (yes)
+                    if (gone)
                     {
                         removeChoices.Add(o);
                     }

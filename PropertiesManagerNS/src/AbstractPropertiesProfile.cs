@@ -376,10 +376,10 @@ namespace PropertiesManagerNS
         }
         public static string[] getValidSchemaNamesList(string path, Type profileType)
         {
-            AbstractPropertiesProfile[] pp = getValidSchemaList(path, profileType);
-            string[] values = new string[pp.Length];
-            for (int i = 0; i < pp.Length; i++)
-                values[i] = pp[i].getSchemaName();
+            AbstractPropertiesProfile[] profiles = getValidSchemaList(path, profileType);
+            string[] values = new string[profiles.Length];
+            for (int i = 0; i < profiles.Length; i++)
+                values[i] = profiles[i].getSchemaName();
             return values;
         }
 

@@ -777,13 +777,13 @@ namespace ProteomicsTools.TransferObjects
                         evidence = GOEvidence.Unknown;
                     }
                     string goid = goIDColumn >= 0 ? elements[goIDColumn] : null;
-                    uint? goiDID = null;
+                    uint? goIDID = null;
                     if (goid != null)
                     {
-                        goiDID = checkRepository(goid, managedGeneAnnotationFile.goIDRepository, reverseGOIDRepository);
+                        goIDID = checkRepository(goid, managedGeneAnnotationFile.goIDRepository, reverseGOIDRepository);
                     }
 
-                    var entry = new GeneAnnotationEntry(annotationID, ns, evidence, goiDID, managedGeneAnnotationFile);
+                    var entry = new GeneAnnotationEntry(annotationID, ns, evidence, goIDID, managedGeneAnnotationFile);
                     entry.setAccession(proteinkey);
                     List<GeneAnnotationEntry> entries = new List<GeneAnnotationEntry>();
                     // The starting list is overwritten by TryGetValue; a new list is stored only

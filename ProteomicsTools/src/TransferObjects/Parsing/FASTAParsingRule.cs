@@ -56,11 +56,11 @@ namespace ProteomicsTools.TransferObjects.Parsing
         }
         public override string getParsableString()
         {
-            string base_s = base.getParsableString();
+            string baseString = base.getParsableString();
 
             // The stored form puts the inference token before the base rule, joined by the
             // splitter, so ParseString can split off the first field.
-            string parseString = this.inferenceToken + ParsingRule.PARSINGSPLITTER + base_s;
+            string parseString = this.inferenceToken + ParsingRule.PARSINGSPLITTER + baseString;
 
             FASTAParsingRule test = FASTAParsingRule.ParseString(parseString);
             return parseString;

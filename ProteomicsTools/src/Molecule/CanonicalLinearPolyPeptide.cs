@@ -251,7 +251,6 @@ namespace ProteomicsTools.Molecule
             {
                 return deltaCompound;
             }
-            int lastCount = 0;
             int currentCount = int.MaxValue;
 
             while (MPPEDelta.Length > 0 && currentCount - MPPEDelta.Length > 0)
@@ -282,7 +281,6 @@ namespace ProteomicsTools.Molecule
                 {
                     throw new ArgumentException("notation of modifiable poly peptide element modification is not valid " + MPPEDelta);
                 }
-                lastCount = currentCount;
             }
             return deltaCompound;
         }
@@ -617,10 +615,10 @@ namespace ProteomicsTools.Molecule
             else
             {
                 ret = current;
-                int postrictions = (current.Equals('I') || current.Equals('L')) ? AAs.Length - 2 : AAs.Length;
+                int candidateCount = (current.Equals('I') || current.Equals('L')) ? AAs.Length - 2 : AAs.Length;
                 do
                 {
-                    int nr = rand.Next(postrictions);
+                    int nr = rand.Next(candidateCount);
                     ret = AAs[nr];
                 }
                 while (ret.Equals(current));

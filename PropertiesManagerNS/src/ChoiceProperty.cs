@@ -124,8 +124,8 @@ namespace PropertiesManagerNS
             {
                 // Expected layout, as written by ToString: value block, then '¦'-separated name,
                 // description and version, then CHOICES{...}. findStart returns the index of the
-                // separator after the value block, so fields[0], fields[1] and fields[2] are name, description
-                // and version.
+                // separator after the value block, so fields[0], fields[1] and fields[2] are name,
+                // description and version.
                 var start = findStart(line);
                 var fieldsText = line.Substring(start + 1);
                 var valueText = line.Substring(0, start + 1);
